@@ -1,0 +1,246 @@
+using UnityEngine;
+using UnityEngine.UI;
+using static JalroVio.AchievementsManager;
+
+/// <summary>
+/// Achievement icon that shows locked or unlocked art and, while locked, a vertical fill for
+/// partial progress.
+/// </summary>
+public class AchievementIcon : MonoBehaviour
+{
+    public AchievementID achievementId;
+    public UnityEngine.Sprite lockedSprite;
+    public UnityEngine.Sprite unlockedSprite;
+    public string title;
+    public string lockedDescription;
+    public string unlockedDescription;
+
+    protected UnityEngine.UI.Image myIcon;
+    protected UnityEngine.UI.Image progressIcon;
+    protected UnityEngine.UI.Image progressBar;
+    protected bool unlocked;
+    protected float progress;
+
+    private void Awake()
+    {
+        myIcon = GetComponent<UnityEngine.UI.Image>();
+    }
+
+    /// <summary>
+    /// Adds a filled copy of the unlocked sprite over the icon, then a copy of that as the progress
+    /// bar marker.
+    /// </summary>
+    private void CreateProgressDuplicate()
+    {
+        GameObject imageObject = GameObject.Instantiate(new GameObject(), transform);
+        imageObject.transform.localPosition = Vector3.zero;
+        progressIcon = imageObject.AddComponent<UnityEngine.UI.Image>();
+        progressIcon.sprite = unlockedSprite;
+        progressIcon.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, myIcon.rectTransform.sizeDelta.x);
+        progressIcon.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, myIcon.rectTransform.sizeDelta.y);
+        progressIcon.type = UnityEngine.UI.Image.Type.Filled;
+        progressIcon.fillMethod = UnityEngine.UI.Image.FillMethod.Vertical;
+        progressIcon.fillOrigin = 0;
+
+        // The second object is cloned from the first, so it inherits the sprite and size.
+        imageObject = GameObject.Instantiate(imageObject, transform, true);
+        progressBar = imageObject.GetComponent<UnityEngine.UI.Image>();
+        progressBar.type = UnityEngine.UI.Image.Type.Filled;
+        progressBar.fillMethod = UnityEngine.UI.Image.FillMethod.Vertical;
+        progressBar.fillOrigin = 0;
+        progressBar.fillAmount = 0.04f;
+    }
+
+    private void OnEnable()
+    {
+        unlocked = JalroVio.AchievementsManager.Instance.IsAchievementUnlocked(achievementId);
+        myIcon.sprite = unlocked ? unlockedSprite : lockedSprite;
+
+        if(!unlocked)
+        {
+            progress = GetProgress();
+            // The overlay is made once, only when there is some progress to show.
+            if(progress > 0)
+            {
+                if(progressIcon == null)
+                {
+                    CreateProgressDuplicate();
+                }
+                // Fill covers 8% to 90% of the icon. Example: progress 0.5 gives 0.08 + 0.41 =
+                // 0.49.
+                progressIcon.fillAmount = 0.08f + progress * 0.82f;
+                // The marker rises 2 to 25 units with progress; 0.5 puts it at 13.5.
+                progressBar.rectTransform.anchoredPosition = new Vector3(progressBar.rectTransform.anchoredPosition.x, 2 + progress * 23);
+            }
+        }
+        else if(progressIcon != null)
+        {
+            progressIcon.gameObject.SetActive(false);
+            progressBar.gameObject.SetActive(false);
+        }
+    }
+
+    /// <summary>
+    /// Returns progress as a fraction; cases without a clamp can exceed 1 if the count passes the
+    /// divisor.
+    /// </summary>
+    public float GetProgress()
+    {
+        switch(achievementId)
+        {
+            case AchievementID.HighFive: // 5 coins
+                return Mathf.Clamp(GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Original), 0, 5) / (float)(5);
+            case AchievementID.Got99: // 99 coins
+                return Mathf.Clamp(GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Original), 0, 99) / (float)(99);
+            case AchievementID.Hoarder: // 100% coins
+                return GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Original) / (float)(120);
+            case AchievementID.ChestMaster: // 8 chests
+                return GameProgress.Instance.Gems / (float)(8);
+            case AchievementID.Check:
+                return GameProgress.Instance.currentRooms[0] / (float)(55);
+            case AchievementID.ColdHeart: // 50 kills
+                return Mathf.Clamp(GameProgress.Instance.enemiesKilled[0], 0, 50) / (float)(50);
+            case AchievementID.Medals: // all medals
+                return GetOriginalMedals() / (float)(7);
+            case AchievementID.NeoHoarder: // 100% coins
+                return GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Neo) / (float)(105);
+            case AchievementID.Socketeer: // 12 orbs
+                return GameProgress.Instance.orbSocketsCollected / (float)(12);
+            case AchievementID.NeoCompletionist:
+                return GameProgress.Instance.currentRooms[1] / (float)(20);
+            case AchievementID.NeoMedals: // all medals
+                return GetNeoMedals() / (float)(6);
+            case AchievementID.MorpheusHoarder: // 100% coins
+                return GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Morpheus) / (float)(115);
+            case AchievementID.ItsMagic: // 50 teleports
+                return GameProgress.Instance.currentTeleports[2] / (float)(50);
+            case AchievementID.GateCrasher: //100% teleports
+                // Division by a zero door total gives NaN or infinity here.
+                return GameProgress.Instance.CountOpenedDoors() / (float)(GameProgress.Instance.TotalDoors());
+            case AchievementID.DontRestInPeace: // 50 ghosts
+                return GameProgress.Instance.ghostsTriggered / (float)(50);
+            case AchievementID.MorpheusCheck:
+                return GameProgress.Instance.currentRooms[2] / (float)(27);
+            case AchievementID.MorpheusMedals: // all medals
+                return GetMorpheusMedals() / (float)(6);
+            case AchievementID.MasterFinish: // all finish achievements
+                int finishCount = 0;
+                if(JalroVio.AchievementsManager.Instance.IsAchievementUnlocked(AchievementID.FreshAir))
+                {
+                    finishCount += 1;
+                }
+                if(JalroVio.AchievementsManager.Instance.IsAchievementUnlocked(AchievementID.InTheGarden))
+                {
+                    finishCount += 1;
+                }
+                if(JalroVio.AchievementsManager.Instance.IsAchievementUnlocked(AchievementID.Healed))
+                {
+                    finishCount += 1;
+                }
+                // Counts the three finish achievements out of three.
+                return finishCount / 3f;
+            case AchievementID.MasterMedals: // all medals across the game
+                // 19 is the total of the 7, 6 and 6 medals counted by the helpers.
+                return (GetOriginalMedals() + GetNeoMedals() + GetMorpheusMedals()) / (float)(19);
+            default:
+                return 0f;
+        }
+    }
+    /// <summary>
+    /// Counts met targets; lower-is-better stats use &lt;=, higher-is-better use &gt;=.
+    /// </summary>
+    protected int GetOriginalMedals()
+    {
+        int count = 0;
+        if(GameProgress.bestDeaths[0] <= StatsUpdater.targetDeaths[0])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestShots[0] <= StatsUpdater.targetShots[0])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestEnemies[0] <= StatsUpdater.targetEnemies[0])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestTime[0] <= StatsUpdater.targetTime[0])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestCoins[0] >= StatsUpdater.targetCoins[0])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestScrolls[0] >= StatsUpdater.targetScrolls[0])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestRooms[0] >= StatsUpdater.targetRooms[0])
+        {
+            count += 1;
+        }
+        return count;
+    }
+
+    protected int GetNeoMedals()
+    {
+        int count = 0;
+        if(GameProgress.bestDeaths[1] <= StatsUpdater.targetDeaths[1])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestOrbs[1] >= StatsUpdater.targetOrbs[1])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestTime[1] <= StatsUpdater.targetTime[1])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestCoins[1] >= StatsUpdater.targetCoins[1])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestScrolls[1] >= StatsUpdater.targetScrolls[1])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestRooms[1] >= StatsUpdater.targetRooms[1])
+        {
+            count += 1;
+        }
+        return count;
+    }
+
+    protected int GetMorpheusMedals()
+    {
+        int count = 0;
+        // Revives are compared against the death target for this mode.
+        if(GameProgress.bestRevives[2] <= StatsUpdater.targetDeaths[2])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestMaxLives[2] >= StatsUpdater.targetMaxLives[2])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestTime[2] <= StatsUpdater.targetTime[2])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestCoins[2] >= StatsUpdater.targetCoins[2])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestScrolls[2] >= StatsUpdater.targetScrolls[2])
+        {
+            count += 1;
+        }
+        if(GameProgress.bestRooms[2] >= StatsUpdater.targetRooms[2])
+        {
+            count += 1;
+        }
+        return count;
+    }
+}

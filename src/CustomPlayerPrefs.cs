@@ -16,7 +16,7 @@ public class CustomPlayerPrefs
 		isInitialized = true;
 	}
 
-	public static int GetInt(string key, int defaultValue)
+	public static int GetInt(string key, int defaultValue = 0)
 	{
 		int newValue = defaultValue;
 		if (!isInitialized)

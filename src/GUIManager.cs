@@ -282,7 +282,7 @@ public class GUIManager : MonoBehaviour
 
 		if (selectedButton.action != null)
 		{
-			selectedButton.action();
+			selectedButton.action.Invoke();
 		}
 	}
 

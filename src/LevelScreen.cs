@@ -28,7 +28,7 @@ public class LevelScreen : MonoBehaviour
 	public bool forceFadeOutMusic = false;
 	public bool lockedId = false;
 
-	public GameProgress.GameMode levelType = GameProgress.GameMode.Normal;
+	public GameProgress.GameMode levelType = GameProgress.GameMode.Original;
 	public Vector3 playerIconOffset = Vector3.zero;
 
 	protected Vector2 myPos;

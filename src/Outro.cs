@@ -68,7 +68,7 @@ public class Outro : MonoBehaviour {
 			outroPlatform.GetComponent<AudioSource>().Stop();
 		}
 
-		if(outroType == GameProgress.GameMode.Vanilla)
+		if(outroType == GameProgress.GameMode.Original)
 		{
 			AchievementsManager.Instance.UnlockAchievement(AchievementsManager.AchievementID.FreshAir, true);
 		}
@@ -78,22 +78,22 @@ public class Outro : MonoBehaviour {
 
 			// Each modifier is unlocked and listed for display only the first time, so repeat
 			// clears show no new icons.
-			if(CustomPlayerPrefs.GetInt("GameModifierUnlocked" + (int)GameProgress.GameModifier.NoAbilities, 0) == 0)
+			if(CustomPlayerPrefs.GetInt("GameModifierUnlocked" + (int)GameModifier.ModifierType.InfiniteAmmo, 0) == 0)
 			{
-				CustomPlayerPrefs.SetInt("GameModifierUnlocked" + (int)GameProgress.GameModifier.NoAbilities, 1);
-				modifiersUnlocked.Add((int)GameProgress.GameModifier.NoAbilities);
+				CustomPlayerPrefs.SetInt("GameModifierUnlocked" + (int)GameModifier.ModifierType.InfiniteAmmo, 1);
+				modifiersUnlocked.Add((int)GameModifier.ModifierType.InfiniteAmmo);
 			}
 		}
 		else if(outroType == GameProgress.GameMode.Morpheus)
 		{
 			AchievementsManager.Instance.UnlockAchievement(AchievementsManager.AchievementID.Healed, true);
 
-			if(CustomPlayerPrefs.GetInt("GameModifierUnlocked" + (int)GameProgress.GameModifier.OneLife, 0) == 0)
+			if(CustomPlayerPrefs.GetInt("GameModifierUnlocked" + (int)GameModifier.ModifierType.LimitedLives, 0) == 0)
 			{
-				CustomPlayerPrefs.SetInt("GameModifierUnlocked" + (int)GameProgress.GameModifier.OneLife, 1);
-				CustomPlayerPrefs.SetInt("GameModifierUnlocked" + (int)GameProgress.GameModifier.OneLifeNo1Ups, 1);
-				modifiersUnlocked.Add((int)GameProgress.GameModifier.OneLife);
-				modifiersUnlocked.Add((int)GameProgress.GameModifier.OneLifeNo1Ups);
+				CustomPlayerPrefs.SetInt("GameModifierUnlocked" + (int)GameModifier.ModifierType.LimitedLives, 1);
+				CustomPlayerPrefs.SetInt("GameModifierUnlocked" + (int)GameModifier.ModifierType.Campfires, 1);
+				modifiersUnlocked.Add((int)GameModifier.ModifierType.LimitedLives);
+				modifiersUnlocked.Add((int)GameModifier.ModifierType.Campfires);
 			}
 		}
 
@@ -105,10 +105,10 @@ public class Outro : MonoBehaviour {
 			AchievementsManager.Instance.UnlockAchievement(AchievementsManager.AchievementID.MasterFinish, true);
 		}
 
-		if(CustomPlayerPrefs.GetInt("GameModifierUnlocked" + (int)GameProgress.GameModifier.MagicJar, 0) == 0)
+		if(CustomPlayerPrefs.GetInt("GameModifierUnlocked" + (int)GameModifier.ModifierType.DoubleJump, 0) == 0)
 		{
-			CustomPlayerPrefs.SetInt("GameModifierUnlocked" + (int)GameProgress.GameModifier.MagicJar, 1);
-			modifiersUnlocked.Add((int)GameProgress.GameModifier.MagicJar);
+			CustomPlayerPrefs.SetInt("GameModifierUnlocked" + (int)GameModifier.ModifierType.DoubleJump, 1);
+			modifiersUnlocked.Add((int)GameModifier.ModifierType.DoubleJump);
 		}
 
 		StartCoroutine (ShowGameOutros ());
@@ -293,7 +293,7 @@ public class Outro : MonoBehaviour {
 
 		if (selectedButton.action != null)
 		{
-			selectedButton.action ();
+			selectedButton.action.Invoke();
 		}
 	}
 

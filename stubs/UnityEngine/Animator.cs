@@ -24,8 +24,8 @@ namespace UnityEngine
 		public AnimatorCullingMode cullingMode;
 		/// <summary>The state the animator is in; it starts in "Idle".</summary>
 		public string state = "Idle";
-		/// <summary>The controller's transitions, from any state: parameter, value, state entered.</summary>
-		public List<(string parameter, object value, string state)> transitions = new List<(string, object, string)>();
+		/// <summary>The controller's transitions: from a state (null: any), parameter, value, state entered.</summary>
+		public List<(string from, string parameter, object value, string state)> transitions = new List<(string, string, object, string)>();
 		/// <summary>The behaviours attached to each state.</summary>
 		public Dictionary<string, StateMachineBehaviour> behaviours = new Dictionary<string, StateMachineBehaviour>();
 		Dictionary<string, object> parameters = new Dictionary<string, object>();
@@ -45,7 +45,7 @@ namespace UnityEngine
 			{
 				bool matches = t.value is bool b && b && triggers.Contains(t.parameter)
 					|| parameters.TryGetValue(t.parameter, out object v) && v.Equals(t.value);
-				if (!matches || t.state == state) continue;
+				if (!matches || t.state == state || t.from != null && t.from != state) continue;
 				triggers.Remove(t.parameter);
 				if (behaviours.TryGetValue(state, out StateMachineBehaviour exit)) exit.OnStateExit(this, new AnimatorStateInfo { state = state }, 0);
 				state = t.state;

@@ -16,13 +16,23 @@ namespace UnityEngine
 		internal static string sceneToLoad;
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-		static float fixedTime;
+		static double fixedTime;
 
 		/// <summary>Set by Application.Quit: the host ends its run.</summary>
 		public static bool quitRequested;
 
 		public static void RegisterScene(string name, Action builder) { scenes[name] = builder; }
 		public static void MarkPrefab(GameObject go) { go.isPrefab = true; }
+
+		/// <summary>Destroys every object, kept ones too, and ends every coroutine: a fresh start.</summary>
+		public static void Clear()
+		{
+			foreach (GameObject g in objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(g);
+			coroutines.Clear();
+			pendingDestroy.Clear();
+			sceneToLoad = null;
+			quitRequested = false;
+		}
 
 		internal static IEnumerable<GameObject> LiveObjects() { return objects.Where(g => !g.destroyed).ToList(); }
 
@@ -42,10 +52,10 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.unscaledDeltaTime = 1f / 60f;
-			Time.unscaledTime += Time.unscaledDeltaTime;
+			Time.unscaledClock += Time.unscaledDeltaTime;
 			float dt = Time.unscaledDeltaTime * Time.timeScale;
 			Time.deltaTime = dt;
-			Time.time += dt;
+			Time.scaledClock += dt;
 			Input.BeginFrame();
 			foreach (MonoBehaviour b in Behaviours().Where(b => !b.started))
 			{
@@ -70,7 +80,7 @@ namespace UnityEngine
 			}
 			Broadcast("LateUpdate");
 			RunCoroutines(true);
-			foreach (Object o in pendingDestroy.ToList().Where(o => o.destroyAt <= Time.time))
+			foreach (Object o in pendingDestroy.ToList().Where(o => o.destroyAt <= Time.scaledClock))
 			{
 				pendingDestroy.Remove(o);
 				DestroyNow(o);
@@ -219,8 +229,8 @@ namespace UnityEngine
 				}
 				c.waitFor = current;
 				c.frame = Time.frameCount;
-				if (current is WaitForSeconds w) c.waitUntil = Time.time + w.seconds;
-				if (current is WaitForSecondsRealtime r) c.waitUntil = Time.unscaledTime + r.waitTime;
+				if (current is WaitForSeconds w) c.waitUntil = Time.scaledClock + w.seconds;
+				if (current is WaitForSecondsRealtime r) c.waitUntil = Time.unscaledClock + r.waitTime;
 				return;
 			}
 		}
@@ -238,8 +248,8 @@ namespace UnityEngine
 				object w = c.waitFor;
 				bool ready = c.frame < Time.frameCount && (endOfFrame ? w is WaitForEndOfFrame :
 					w is WaitForEndOfFrame ? false :
-					w is WaitForSeconds ? Time.time >= c.waitUntil :
-					w is WaitForSecondsRealtime ? Time.unscaledTime >= c.waitUntil :
+					w is WaitForSeconds ? Time.scaledClock >= c.waitUntil :
+					w is WaitForSecondsRealtime ? Time.unscaledClock >= c.waitUntil :
 					w is Coroutine other ? other.done : true);
 				if (endOfFrame && w is WaitForEndOfFrame) ready = true;
 				if (ready) Advance(c);
@@ -255,7 +265,7 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
 		internal object waitFor;
-		internal float waitUntil;
+		internal double waitUntil;
 		internal int frame;
 	}
 

@@ -10,7 +10,7 @@ namespace UnityEngine
 	public class Object
 	{
 		[NonSerialized] internal bool destroyed;
-		[NonSerialized] internal float destroyAt = -1;
+		[NonSerialized] internal double destroyAt = -1;
 		[NonSerialized] private string objectName;
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
@@ -35,7 +35,7 @@ namespace UnityEngine
 		public static void Destroy(Object obj, float t = 0f)
 		{
 			if (obj is null || obj.destroyed) return;
-			float at = Time.time + t;
+			double at = Time.scaledClock + t;
 			obj.destroyAt = obj.destroyAt < 0 ? at : Math.Min(obj.destroyAt, at);
 			Engine.pendingDestroy.Add(obj);
 		}
@@ -89,8 +89,20 @@ namespace UnityEngine
 
 		public bool CompareTag(string t) { return tag == t; }
 
+		/// <summary>A UI component turns the object's transform into a RectTransform, in place.</summary>
+		void UseRectTransform()
+		{
+			Transform old = transform;
+			var rect = new RectTransform { go = this, localPosition = old.localPosition, localScale = old.localScale, localRotation = old.localRotation, parentTransform = old.parentTransform };
+			rect.children.AddRange(old.children);
+			foreach (Transform child in rect.children) child.parentTransform = rect;
+			if (old.parentTransform != null) old.parentTransform.children[old.parentTransform.children.IndexOf(old)] = rect;
+			components[0] = rect;
+		}
+
 		public T AddComponent<T>() where T : Component
 		{
+			if (typeof(UI.Graphic).IsAssignableFrom(typeof(T)) && !(transform is RectTransform)) UseRectTransform();
 			T c = AddInternal(Activator.CreateInstance<T>());
 			if (activeInHierarchy && !Engine.building) Engine.Activate(c);
 			return c;

@@ -97,7 +97,7 @@ namespace UnityEngine
 		internal static void Simulate(float dt)
 		{
 			List<Collider2D> colliders = Colliders();
-			foreach (Rigidbody2D body in colliders.Select(c => c.attachedRigidbody).Where(b => b != null).Distinct().ToList())
+			foreach (Rigidbody2D body in Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody2D>()).ToList())
 			{
 				if (body.isKinematic)
 				{

@@ -7,7 +7,10 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		public static float time, deltaTime, unscaledDeltaTime, unscaledTime;
+		internal static double scaledClock, unscaledClock;
+		public static float deltaTime, unscaledDeltaTime;
+		public static float time { get { return (float) scaledClock; } }
+		public static float unscaledTime { get { return (float) unscaledClock; } }
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
 		public static int frameCount;

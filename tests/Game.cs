@@ -31,4 +31,26 @@ static class Game
 	public static void Press(string name) { Program.Hold(name, 1); Program.Frames(1); }
 	public static string Text(string name) { return Program.Texts().TryGetValue(name, out string t) ? t : null; }
 	public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+	/// <summary>From the intro through the platform, mode (0 Original, 1 Neo, 2 Morpheus) and intro text into the game.</summary>
+	public static void ToGame(int mode = 0, bool start = true)
+	{
+		if (start) Start();
+		Frames(60);
+		Press("Submit");
+		Frames(90);
+		Press("Submit");
+		Frames(150);
+		Press("Submit");
+		Frames(25);
+		for (int i = 0; i < mode; i++)
+		{
+			Hold("Horizontal", 1);
+			Frames(25);
+		}
+		Press("Submit");
+		Frames(90);
+		Press("Submit");
+		Frames(10);
+	}
 }

@@ -38,20 +38,22 @@ public static partial class GameScene
 		Room("Morpheus east", GameProgress.GameMode.Morpheus, 8, 2);
 	}
 
+	/// <summary>The music: three songs of 20 s, each a 2 s Start loop, then 4 s loops for the room tags and the forced tags (boss room, intro logo, outro, credits).</summary>
 	static MusicManager BuildMusic(Transform world)
 	{
 		GameObject go = Obj("MusicManager", world);
 		Sound(go).loop = true;
 		MusicManager m = Add<MusicManager>(go);
 		m.isDemo = demo;
+		m.currentTags = new MusicManager.MusicTag[0];
 		m.songs = new MusicManager.Song[3];
 		for (int i = 0; i < m.songs.Length; i++)
 		{
 			var loops = new System.Collections.Generic.List<MusicManager.Loop>();
 			foreach (MusicManager.MusicTag tag in new[] { MusicManager.MusicTag.Start, MusicManager.MusicTag.Normal, MusicManager.MusicTag.Variation,
 				MusicManager.MusicTag.Boss1, MusicManager.MusicTag.Secrets, MusicManager.MusicTag.Outro, MusicManager.MusicTag.Credits })
-				loops.Add(new MusicManager.Loop { tag = tag, clip = Clip("Song" + (i + 1) + " " + tag, 4f), loopRepeats = 1 });
-			m.songs[i] = new MusicManager.Song { length = 60f, loops = loops.ToArray() };
+				loops.Add(new MusicManager.Loop { tag = tag, clip = Clip("Song" + (i + 1) + " " + tag, tag == MusicManager.MusicTag.Start ? 2f : 4f), loopRepeats = 1 });
+			m.songs[i] = new MusicManager.Song { length = 20f, loops = loops.ToArray() };
 		}
 		return m;
 	}
@@ -122,6 +124,7 @@ public static partial class GameScene
 	static GameObject BulletPrefab()
 	{
 		GameObject go = Prefab(Obj("Bullet"));
+		go.tag = "Bullet";
 		Drawn(go);
 		Rigidbody2D body = Add<Rigidbody2D>(go);
 		body.gravityScale = 0;
@@ -133,6 +136,18 @@ public static partial class GameScene
 		return go;
 	}
 
+	/// <summary>Per virtual platform, in enum order: background, interlace, start zoom floor, zoom-in limit, camera floor (ColorNSBOS: ceiling), reference aspect.</summary>
+	static readonly (Color background, bool interlace, int minOrtho, int minimestOrtho, float minY, float aspect)[] displayPlatforms =
+	{
+		(new Color(0.61f, 0.74f, 0.06f), false, 300, 200, -200, 10 / 9f),	// SomeToy
+		(new Color(0.55f, 0.68f, 0.06f), false, 300, 200, -200, 10 / 9f),	// SomeToyAdvanced
+		(new Color(0, 0, 0), true, 270, 180, -200, 4 / 3f),	// Maple
+		(new Color(0.1f, 0.1f, 0.1f), true, 270, 180, -200, 4 / 3f),	// BlackWhiteTV
+		(new Color(0.2f, 0.9f, 0.3f), true, 270, 180, -200, 4 / 3f),	// InvertedGreenPC
+		(new Color(0.05f, 0.05f, 0.2f), false, 320, 240, 100, 10 / 9f),	// ColorNSBOS
+		(new Color(0, 0, 0), false, 360, 270, -60, 16 / 9f),	// Emulator
+	};
+
 	/// <summary>The simulated screen: far below the world, one camera per virtual platform.</summary>
 	static SimulatedPlatform BuildDisplay(Transform world)
 	{
@@ -141,7 +156,7 @@ public static partial class GameScene
 		Add<PostProcessingBehaviour>(go);
 		SimulatedPlatform s = Add<SimulatedPlatform>(go);
 		s.masterAudio = mixer;
-		int n = 7;
+		int n = displayPlatforms.Length;
 		s.bgColors = new Color[n];
 		s.materials = new Material[n];
 		s.guiMaterials = new Material[n];
@@ -154,16 +169,17 @@ public static partial class GameScene
 		for (int i = 0; i < n; i++)
 		{
 			string platform = ((SimulatedPlatform.VirtualPlatform) i).ToString();
-			s.bgColors[i] = new Color(i / 7f, 0.5f, 1 - i / 7f);
+			var p = displayPlatforms[i];
+			s.bgColors[i] = p.background;
 			s.materials[i] = Mat(platform + " display");
 			s.guiMaterials[i] = Mat(platform + " menu display");
-			s.interlaceSprites[i] = i % 2 == 0 ? Art(platform + " interlace") : null;
+			s.interlaceSprites[i] = p.interlace ? Art(platform + " interlace") : null;
 			GameObject holder = Obj(platform + " camera", go.transform);
 			s.platformCameras[i] = Add<Camera>(Obj("Camera", holder.transform, 0, 0));
-			s.minOrthos[i] = 270;
-			s.minimestOrthos[i] = 180;
-			s.minYPos[i] = -200;
-			s.referenceAspectRatios[i] = 1.5f;
+			s.minOrthos[i] = p.minOrtho;
+			s.minimestOrthos[i] = p.minimestOrtho;
+			s.minYPos[i] = p.minY;
+			s.referenceAspectRatios[i] = p.aspect;
 		}
 		s.display = Obj("Display", go.transform);
 		Drawn(s.display);

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,14 +13,24 @@ static class Game
 {
 	public static string Data;
 
+	static Dictionary<FieldInfo, object> freshStatics;
+
+	/// <summary>The game's static fields as a new process has them, kept from before the first run.</summary>
+	static void FreshStatics()
+	{
+		IEnumerable<FieldInfo> fields = typeof(GameProgress).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			.Where(f => !f.IsLiteral && !f.IsInitOnly);
+		freshStatics ??= fields.ToDictionary(f => f, f => f.GetValue(null) is Array a ? a.Clone() : f.GetValue(null));
+		foreach (var pair in freshStatics) pair.Key.SetValue(null, pair.Value is Array a ? a.Clone() : pair.Value);
+		SocialPlatformManager.ActivePlatform.ResetAllStatsAndAchievements();
+	}
+
 	public static void Start(string data = null, bool demo = false, bool contest = false)
 	{
 		Engine.Clear();
+		FreshStatics();
 		Time.timeScale = 1;
-		GUIManager.guiShown = false;
-		PlatformSelection.showSelection = true;
-		PlatformSelection.straightToSelection = false;
-		PlatformSelection.reloadingCheckpoint = false;
 		Data = data ?? Directory.CreateTempSubdirectory("game").FullName;
 		Application.persistentDataPath = Data;
 		Screen.width = 1200;
@@ -31,6 +44,29 @@ static class Game
 	public static void Press(string name) { Program.Hold(name, 1); Program.Frames(1); }
 	public static string Text(string name) { return Program.Texts().TryGetValue(name, out string t) ? t : null; }
 	public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+	/// <summary>A whole run of the host in its own process, on typed commands: what it printed.</summary>
+	public static string RunHost(string data, string commands)
+	{
+		var start = new System.Diagnostics.ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+		start.ArgumentList.Add(typeof(Program).Assembly.Location);
+		start.ArgumentList.Add("--data");
+		start.ArgumentList.Add(data);
+		using var host = System.Diagnostics.Process.Start(start);
+		host.StandardInput.Write(commands.Replace(";", "\n"));
+		host.StandardInput.Close();
+		string output = host.StandardOutput.ReadToEnd();
+		host.WaitForExit();
+		return output;
+	}
+
+	/// <summary>Host commands from the intro into the game in mode 0, 1 or 2 (as ToGame does).</summary>
+	public static string ToGameCommands(int mode = 0)
+	{
+		string moves = "";
+		for (int i = 0; i < mode; i++) moves += "hold Horizontal+ 1;wait 25;";
+		return "wait 60;press Submit;wait 90;press Submit;wait 150;press Submit;wait 25;" + moves + "press Submit;wait 90;press Submit;wait 10;";
+	}
 
 	/// <summary>From the intro through the platform, mode (0 Original, 1 Neo, 2 Morpheus) and intro text into the game.</summary>
 	public static void ToGame(int mode = 0, bool start = true)

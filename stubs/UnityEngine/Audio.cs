@@ -12,7 +12,10 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f;
+		public float pitch = 1f;
+		float level = 1f;
+		/// <summary>Kept within 0..1, as the engine clamps it.</summary>
+		public float volume { get { return level; } set { level = Mathf.Clamp01(value); } }
 		public bool loop, playOnAwake = true;
 		public Audio.AudioMixerGroup outputAudioMixerGroup;
 		[NonSerialized] float playTime;

@@ -12,6 +12,8 @@ namespace UnityEngine
 		[NonSerialized] internal bool destroyed;
 		[NonSerialized] internal double destroyAt = -1;
 		[NonSerialized] private string objectName;
+		[NonSerialized] static int created;
+		[NonSerialized] internal readonly int id = ++created;
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 

@@ -92,11 +92,11 @@ namespace UnityEngine
 			return Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled).ToList();
 		}
 
-		static bool Solid(Collider2D c, Rigidbody2D body) { return !c.isTrigger && c.attachedRigidbody != body; }
 
 		internal static void Simulate(float dt)
 		{
 			List<Collider2D> colliders = Colliders();
+			var attached = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
 			foreach (Rigidbody2D body in Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody2D>()).ToList())
 			{
 				if (body.isKinematic)
@@ -110,7 +110,7 @@ namespace UnityEngine
 				if (body.moveTo.HasValue) body.position = body.moveTo.Value;
 				body.moveTo = null;
 				List<Collider2D> own = body.GetComponents<Collider2D>().Where(c => c.Live && !c.isTrigger).ToList();
-				List<Collider2D> others = colliders.Where(c => Solid(c, body)).ToList();
+				List<Collider2D> others = colliders.Where(c => !c.isTrigger && attached[c] != body).ToList();
 				Depenetrate(body, own, others);
 				Vector2 d = body.velocity * dt;
 				Move(body, own, others, new Vector2(d.x, 0));
@@ -173,18 +173,19 @@ namespace UnityEngine
 		static void Contacts(List<Collider2D> colliders)
 		{
 			var now = new HashSet<(Collider2D, Collider2D)>();
-			for (int i = 0; i < colliders.Count; i++)
-				for (int j = i + 1; j < colliders.Count; j++)
+			var bodies = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
+			foreach (Collider2D a in colliders.Where(c => bodies[c] != null))
+				foreach (Collider2D b in colliders)
 				{
-					Collider2D a = colliders[i], b = colliders[j];
-					Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-					if (ra == null && rb == null || ra == rb) continue;
+					Rigidbody2D ra = bodies[a], rb = bodies[b];
+					if (ra == rb || rb != null && b.id < a.id) continue;
 					bool trigger = a.isTrigger || b.isTrigger;
-					if (!trigger && !(ra != null && !ra.isKinematic || rb != null && !rb.isKinematic)) continue;
+					if (!trigger && ra.isKinematic && (rb == null || rb.isKinematic)) continue;
 					a.Box(out Vector2 a0, out Vector2 a1);
 					b.Box(out Vector2 b0, out Vector2 b1);
 					float margin = trigger ? 0 : -Skin * 2;
-					if (Overlap(a0.x, a1.x, b0.x, b1.x) > margin && Overlap(a0.y, a1.y, b0.y, b1.y) > margin) now.Add((a, b));
+					if (Overlap(a0.x, a1.x, b0.x, b1.x) > margin && Overlap(a0.y, a1.y, b0.y, b1.y) > margin)
+						now.Add(a.id < b.id ? (a, b) : (b, a));
 				}
 			foreach (var pair in now) Notify(pair, touching.Contains(pair) ? "Stay2D" : "Enter2D");
 			foreach (var pair in touching.Where(p => !now.Contains(p)).ToList()) Notify(pair, "Exit2D");

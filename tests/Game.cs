@@ -21,9 +21,14 @@ static class Game
 		IEnumerable<FieldInfo> fields = typeof(GameProgress).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
 			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			.Where(f => !f.IsLiteral && !f.IsInitOnly);
-		freshStatics ??= fields.ToDictionary(f => f, f => f.GetValue(null) is Array a ? a.Clone() : f.GetValue(null));
-		foreach (var pair in freshStatics) pair.Key.SetValue(null, pair.Value is Array a ? a.Clone() : pair.Value);
+		freshStatics ??= fields.ToDictionary(f => f, f => Copy(f.GetValue(null)));
+		foreach (var pair in freshStatics) pair.Key.SetValue(null, Copy(pair.Value));
 		SocialPlatformManager.ActivePlatform.ResetAllStatsAndAchievements();
+	}
+
+	static object Copy(object value)
+	{
+		return value is Array a ? a.Clone() : value is System.Collections.ICollection ? Activator.CreateInstance(value.GetType(), value) : value;
 	}
 
 	public static void Start(string data = null, bool demo = false, bool contest = false)
@@ -44,6 +49,14 @@ static class Game
 	public static void Press(string name) { Program.Hold(name, 1); Program.Frames(1); }
 	public static string Text(string name) { return Program.Texts().TryGetValue(name, out string t) ? t : null; }
 	public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+	public static T Named<T>(string name) where T : Component { return UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name); }
+
+	/// <summary>Puts the player on an object, as walking into it would, and lets the physics touch it.</summary>
+	public static void Touch(Component target, int frames = 3)
+	{
+		Find<Player>().transform.position = target.transform.position;
+		Frames(frames);
+	}
 
 	/// <summary>A whole run of the host in its own process, on typed commands: what it printed.</summary>
 	public static string RunHost(string data, string commands)

@@ -37,7 +37,7 @@ public static partial class GameScene
 	{
 		rooms.Clear();
 		new GameObject("AchievementsManager").AddComponent<AchievementsManager>();
-		mixer = new AudioMixer { name = "Master" };
+		mixer ??= new AudioMixer { name = "Master" };
 		gameContainer = Obj("Game");
 		canvas = Ui("Canvas", null);
 		BuildWorld();

@@ -32,6 +32,7 @@ namespace UnityEngine
 			pendingDestroy.Clear();
 			sceneToLoad = null;
 			quitRequested = false;
+			fixedTime = 0;
 		}
 
 		internal static IEnumerable<GameObject> LiveObjects() { return objects.Where(g => !g.destroyed).ToList(); }
@@ -80,17 +81,18 @@ namespace UnityEngine
 			}
 			Broadcast("LateUpdate");
 			RunCoroutines(true);
-			foreach (Object o in pendingDestroy.ToList().Where(o => o.destroyAt <= Time.scaledClock))
-			{
-				pendingDestroy.Remove(o);
-				DestroyNow(o);
-			}
 			if (sceneToLoad != null)
 			{
 				string name = sceneToLoad;
 				sceneToLoad = null;
 				foreach (GameObject g in LiveObjects().Where(g => g.transform.parent == null && !g.keepOnLoad)) DestroyNow(g);
 				BuildScene(name);
+			}
+			// After a scene load, so what the new scene's Awake destroys is gone before it is drawn.
+			foreach (Object o in pendingDestroy.ToList().Where(o => o.destroyAt <= Time.scaledClock))
+			{
+				pendingDestroy.Remove(o);
+				DestroyNow(o);
 			}
 		}
 

@@ -13,6 +13,10 @@ public static class Program
 {
 	static readonly List<string> logged = new List<string>();
 	static Dictionary<string, string> shown = new Dictionary<string, string>();
+	/// <summary>The clip each music source is heard playing (noted every frame) and its volume at the last report.</summary>
+	static readonly Dictionary<string, string> musicClips = new Dictionary<string, string>(), musicVolumes = new Dictionary<string, string>();
+	static readonly List<string> music = new List<string>();
+	static bool listening;
 
 	public static int Main(string[] args)
 	{
@@ -31,6 +35,7 @@ public static class Program
 		Application.logMessageReceived += (message, stack, type) => logged.Add((type == LogType.Log ? "" : type + ": ") + message);
 		GameScene.Register(args.Contains("--demo"), args.Contains("--contest"));
 		Engine.BuildScene("Game");
+		listening = true;
 		Report();
 		string line;
 		while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
@@ -91,7 +96,32 @@ public static class Program
 
 	public static void Frames(int n)
 	{
-		for (int i = 0; i < n && !Engine.quitRequested; i++) Engine.Step();
+		for (int i = 0; i < n && !Engine.quitRequested; i++)
+		{
+			Engine.Step();
+			if (listening) Listen();
+		}
+	}
+
+	/// <summary>The game's music and the selection screen's: each plays on two sources that cross-fade; the louder one is heard.</summary>
+	static IEnumerable<(string name, AudioSource heard)> MusicSources()
+	{
+		foreach (GameObject go in new[] { MusicManager.Instance?.gameObject, PlatformSelection.instance?.selectionMusic.gameObject })
+			if (go != null)
+				yield return (go.name, go.activeInHierarchy ? go.GetComponents<AudioSource>().Where(a => a.isPlaying && a.enabled && a.volume > 0)
+					.OrderByDescending(a => a.volume).FirstOrDefault() : null);
+	}
+
+	/// <summary>Notes the clip each music source is heard playing, at the time it changes.</summary>
+	static void Listen()
+	{
+		foreach (var (name, heard) in MusicSources())
+		{
+			string clip = heard?.lastPlayed?.name;
+			if (musicClips.TryGetValue(name, out string old) ? old == clip : clip == null) continue;
+			musicClips[name] = clip;
+			music.Add(name + (clip == null ? " is silent" : " plays " + clip) + " at " + Time.unscaledTime.ToString("0.00") + " s");
+		}
 	}
 
 	/// <summary>The active texts on screen, by object name.</summary>
@@ -107,6 +137,15 @@ public static class Program
 	{
 		foreach (string line in logged) Console.WriteLine("  log: " + line);
 		logged.Clear();
+		foreach (string line in music) Console.WriteLine("  music: " + line);
+		music.Clear();
+		foreach (var (name, heard) in MusicSources())
+		{
+			string volume = heard == null ? "0.0" : heard.volume.ToString("0.0");
+			if (musicVolumes.TryGetValue(name, out string old) ? old == volume : heard == null) continue;
+			musicVolumes[name] = volume;
+			Console.WriteLine("  music: " + name + " volume " + volume);
+		}
 		Dictionary<string, string> now = Texts();
 		foreach (var pair in now.Where(p => !shown.TryGetValue(p.Key, out string old) || old != p.Value))
 			Console.WriteLine("  shows " + pair.Key + ": " + pair.Value);
@@ -121,10 +160,24 @@ public static class Program
 		foreach (var pair in Texts().OrderBy(p => p.Key)) Console.WriteLine("    " + pair.Key + ": " + pair.Value);
 		Player player = UnityEngine.Object.FindObjectOfType<Player>();
 		if (player != null)
+		{
 			Console.WriteLine("  player at " + player.transform.position + (player.isDying ? " (dying)" : "") + ", lives " + player.CurrentLives + "/" + player.MaxLives);
+			Console.WriteLine("  player faces " + (player.GetComponent<SpriteRenderer>().flipX ? "left" : "right") + ", animation " + player.GetComponent<Animator>().state + ", last sound " + player.GetComponent<AudioSource>().lastPlayed?.name);
+		}
+		// The enemies, hazards and arrows in view.
+		foreach (Component c in UnityEngine.Object.FindObjectsOfType<Damager>().Concat<Component>(UnityEngine.Object.FindObjectsOfType<Arrow>()).Where(c => c.GetComponent<Renderer>().isVisible))
+			Console.WriteLine("  " + c.name + " at " + c.transform.position + (c is Damager d && d.isDead ? " (dead)" : "") + (c.GetComponent<Collider2D>().enabled ? "" : " (harmless)"));
 		CameraFollow camera = UnityEngine.Object.FindObjectOfType<CameraFollow>();
 		if (camera != null)
 			Console.WriteLine("  camera on screen " + Mathf.RoundToInt(camera.transform.position.x / GameScene.ScreenW) + "," + Mathf.RoundToInt(camera.transform.position.y / GameScene.ScreenH) + " " + camera.transform.position);
+		SimulatedPlatform display = UnityEngine.Object.FindObjectOfType<SimulatedPlatform>();
+		if (display != null)
+		{
+			Camera platformCamera = display.platformCameras[(int) display.selectedPlatform];
+			Console.WriteLine("  platform " + display.selectedPlatform + ": display " + display.display.GetComponent<Renderer>().sharedMaterial.name
+				+ ", background " + display.GetComponent<Camera>().backgroundColor + ", interlace " + (display.interlaceCamera.activeSelf ? "on" : "off")
+				+ ", camera size " + platformCamera.orthographicSize.ToString("0.0") + " at " + platformCamera.transform.localPosition);
+		}
 		Console.WriteLine("  time scale " + Time.timeScale);
 	}
 }

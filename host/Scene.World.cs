@@ -38,7 +38,7 @@ public static partial class GameScene
 		Room("Morpheus east", GameProgress.GameMode.Morpheus, 8, 2);
 	}
 
-	/// <summary>The music: three songs of 20 s, each a 2 s Start loop, then 4 s loops for the room tags and the forced tags (boss room, intro logo, outro, credits).</summary>
+	/// <summary>The music: three songs of 20 s, each a 2 s Start loop, then 4 s loops for the room tags and the forced tags (boss room, intro logo, outro, credits), which play twice.</summary>
 	static MusicManager BuildMusic(Transform world)
 	{
 		GameObject go = Obj("MusicManager", world);
@@ -52,7 +52,7 @@ public static partial class GameScene
 			var loops = new System.Collections.Generic.List<MusicManager.Loop>();
 			foreach (MusicManager.MusicTag tag in new[] { MusicManager.MusicTag.Start, MusicManager.MusicTag.Normal, MusicManager.MusicTag.Variation,
 				MusicManager.MusicTag.Boss1, MusicManager.MusicTag.Secrets, MusicManager.MusicTag.Outro, MusicManager.MusicTag.Credits })
-				loops.Add(new MusicManager.Loop { tag = tag, clip = Clip("Song" + (i + 1) + " " + tag, tag == MusicManager.MusicTag.Start ? 2f : 4f), loopRepeats = 1 });
+				loops.Add(new MusicManager.Loop { tag = tag, clip = Clip("Song" + (i + 1) + " " + tag, tag == MusicManager.MusicTag.Start ? 2f : 4f), loopRepeats = tag >= MusicManager.MusicTag.Boss1 ? 2 : 1 });
 			m.songs[i] = new MusicManager.Song { length = 20f, loops = loops.ToArray() };
 		}
 		return m;

@@ -166,7 +166,8 @@ namespace UnityEngine
 				}
 			}
 			if (d.x != wanted.x) body.velocity = new Vector2(0, body.velocity.y);
-			if (d.y != wanted.y) body.velocity = new Vector2(body.velocity.x, 0);
+			// Resting on something, friction slows a sliding body; this step's move is already taken.
+			if (d.y != wanted.y) body.velocity = new Vector2(wanted.y < 0 ? body.velocity.x * 0.8f : body.velocity.x, 0);
 			body.position += d;
 		}
 

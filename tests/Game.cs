@@ -81,10 +81,9 @@ static class Game
 		return "wait 60;press Submit;wait 90;press Submit;wait 150;press Submit;wait 25;" + moves + "press Submit;wait 90;press Submit;wait 10;";
 	}
 
-	/// <summary>From the intro through the platform, mode (0 Original, 1 Neo, 2 Morpheus) and intro text into the game.</summary>
-	public static void ToGame(int mode = 0, bool start = true)
+	/// <summary>From the intro through the platform and the logo to the game-mode buttons.</summary>
+	public static void ToModes()
 	{
-		if (start) Start();
 		Frames(60);
 		Press("Submit");
 		Frames(90);
@@ -92,14 +91,27 @@ static class Game
 		Frames(150);
 		Press("Submit");
 		Frames(25);
-		for (int i = 0; i < mode; i++)
-		{
-			Hold("Horizontal", 1);
-			Frames(25);
-		}
+	}
+
+	/// <summary>From the intro through the platform, mode (0 Original, 1 Neo, 2 Morpheus) and intro text into the game.</summary>
+	public static void ToGame(int mode = 0, bool start = true)
+	{
+		if (start) Start();
+		ToModes();
+		Menu("Horizontal", mode, 25);
 		Press("Submit");
 		Frames(90);
 		Press("Submit");
 		Frames(10);
+	}
+
+	/// <summary>A menu move: the input for one frame, then the menu's wait before it takes the next.</summary>
+	public static void Menu(string input, int times = 1, int wait = 20)
+	{
+		for (int i = 0; i < times; i++)
+		{
+			Hold(input, 1);
+			Frames(wait);
+		}
 	}
 }

@@ -137,11 +137,7 @@ public class MusicTests
 		float zoom = PlatformCamera.orthographicSize;
 		Game.Press("Pause");
 		Game.Frames(40);
-		for (int i = 0; i < 3; i++)
-		{
-			Game.Hold("Vertical-", 1);
-			Game.Frames(20);
-		}
+		Game.Menu("Vertical-", 3);
 		Game.Press("Submit");
 		Game.Frames(4);
 		Assert.Equal("Saving...", Game.Text("SaveText"));

@@ -223,13 +223,7 @@ public class OutroTests
 	{
 		Game.Start();
 		GameProgress.bestTime[(int) mode] = 1000;
-		Game.Frames(60);
-		Game.Press("Submit");
-		Game.Frames(90);
-		Game.Press("Submit");
-		Game.Frames(150);
-		Game.Press("Submit");
-		Game.Frames(25);
+		Game.ToModes();
 		Game.Press("Submit");
 		Game.Frames(5);
 		Assert.Equal("Game modifiers", Game.Text("GameModifiersTitle"));

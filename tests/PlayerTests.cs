@@ -31,18 +31,8 @@ public class PlayerTests
 	{
 		Game.Start();
 		foreach (int i in unlocked) CustomPlayerPrefs.SetInt("GameModifierUnlocked" + i, 1);
-		Game.Frames(60);
-		Game.Press("Submit");
-		Game.Frames(90);
-		Game.Press("Submit");
-		Game.Frames(150);
-		Game.Press("Submit");
-		Game.Frames(25);
-		for (int i = 0; i < mode; i++)
-		{
-			Game.Hold("Horizontal", 1);
-			Game.Frames(25);
-		}
+		Game.ToModes();
+		Game.Menu("Horizontal", mode, 25);
 		Game.Press("Submit");
 		Game.Frames(30);
 		int at = 0;

@@ -35,7 +35,6 @@ namespace UnityEngine
 		}
 		public void Stop() { playing = false; playTime = 0; }
 		public void Pause() { playing = false; }
-		public void UnPause() { playing = clip != null; }
 		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { lastPlayed = oneShot; }
 
 		internal void Advance(float dt)

@@ -78,7 +78,7 @@ namespace UnityEngine
 		public Vector2 size;
 	}
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { SolidColor = 2, Depth = 3 }
 
 	public class Camera : Behaviour
 	{

@@ -18,9 +18,8 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
-		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, LeftAlt = 308
+		Backspace = 8, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55,
+		UpArrow = 273, DownArrow = 274, LeftAlt = 308
 	}
 
 	/// <summary>Buttons, axes and keys as the host holds them; down and up are the edges of this frame.</summary>
@@ -55,7 +54,7 @@ namespace UnityEngine
 		public static void ResetInputAxes() { reset = true; }
 	}
 
-	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum LogType { Error, Warning, Log, Exception }
 
 	public static class Debug
 	{
@@ -93,7 +92,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Single }
 
 	public static class SceneManager
 	{

@@ -18,8 +18,8 @@ namespace UnityEngine.UI
 
 	public class Image : Graphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+		public enum Type { Simple, Filled = 3 }
+		public enum FillMethod { Horizontal, Vertical }
 		public Sprite sprite;
 		public Type type;
 		public FillMethod fillMethod;

@@ -63,11 +63,9 @@ public static class Program
 				Hold(words[1], Count(words, 2));
 				break;
 			case "press":
-				Hold(words[1], 1);
-				Frames(1);
-				break;
 			case "key":
 				Hold(words[1], 1);
+				Frames(1);
 				break;
 			case "look":
 				Look();

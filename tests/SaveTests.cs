@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -21,14 +23,14 @@ public class SaveTests
 	}
 
 	/// <summary>A new run in Original mode reads the bytes, as LoadProgress reads the file.</summary>
-	static void Load(byte[] data)
+	static void Load(byte[] data, bool start = true)
 	{
-		Game.ToGame();
+		if (start) Game.ToGame();
 		var stream = new MemoryStream(data);
 		GameProgress.Instance.BinaryReaderPullData(new BinaryReader(stream), stream);
 	}
 
-	static bool Collected(string coin) { return Object.FindObjectsOfType<Coin>().All(c => c.name != coin); }
+	static bool Collected(string coin) { return UnityEngine.Object.FindObjectsOfType<Coin>().All(c => c.name != coin); }
 
 	[Fact]
 	public void ProgressIsSavedOnItsTimerAndComesBackOnTheNextStart()
@@ -89,18 +91,49 @@ public class SaveTests
 		Assert.False(Game.Named<Door>("Door1").opened);
 	}
 
-	[Fact]
-	public void ModeSkippedAfterAResetKeepsItsDefaultsWhileTheOthersLoad()
+	static IEnumerable<(Component item, Func<bool> saved, Action set, GameProgress.GameMode mode)> Rows<T>(Func<T, bool> saved, Action<T> set, Func<T, GameProgress.GameMode> mode) where T : Component
 	{
-		byte[] data = PlayAndSave();
-		GameProgress.noLoadOnReset = (int) GameProgress.GameMode.Original;
-		Game.ToGame();
-		GameProgress.noLoadOnReset = (int) GameProgress.GameMode.Original;
-		var stream = new MemoryStream(data);
-		GameProgress.Instance.BinaryReaderPullData(new BinaryReader(stream), stream);
-		Assert.False(Collected("Coin0"));
-		Assert.False(Game.Named<Chest>("ChestGem").collected);
-		Assert.True(Game.Named<Door>("Door1").opened);
+		return UnityEngine.Object.FindObjectsOfType<T>().Select(c => ((Component) c, (Func<bool>) (() => saved(c)), (Action) (() => set(c)), mode(c)));
+	}
+
+	/// <summary>Every saved object of the scene: its saved flag, how to set it, and the mode it belongs to.</summary>
+	static (Component item, Func<bool> saved, Action set, GameProgress.GameMode mode)[] SavedObjects()
+	{
+		GameProgress.GameMode Of(GameObject prefab) { return prefab.GetComponent<Coin>().coinType; }
+		return Rows<Coin>(c => c.collected, c => c.collected = true, c => c.coinType).Where(r => ((Coin) r.item).coinId != -1)
+			.Concat(Rows<Chest>(c => c.collected, c => c.collected = true, c => Of(c.coinPrefab)))
+			.Concat(Rows<Pot>(c => c.collected, c => c.collected = true, c => Of(c.coinPrefab)))
+			.Concat(Rows<Destructible>(c => c.isBroken, c => c.isBroken = true, c => c.destructibleType))
+			.Concat(Rows<PressurePlate>(c => c.activated, c => c.activated = true, c => c.plateType))
+			.Concat(Rows<LevelScreen>(c => c.visited, c => c.visited = true, c => c.levelType))
+			.Concat(Rows<Amulet>(c => c.collected, c => c.collected = true, c => c.amuletType))
+			.Concat(Rows<Guardian>(c => c.collected, c => c.collected = true, c => c.guardianType))
+			.Concat(Rows<Socket>(c => c.activated, c => c.activated = true, c => c.socketType))
+			.Concat(Rows<Orb>(c => c.collected, c => c.collected = true, c => c.orbType))
+			.Concat(Rows<Door>(c => c.opened, c => c.opened = true, c => c.doorType))
+			.Concat(Rows<LifeCollectible>(c => c.collected, c => c.collected = true, c => c.lifeCollectibleType))
+			.Concat(Rows<OrbShard>(c => c.collected, c => c.collected = true, c => c.orbShardType))
+			.ToArray();
+	}
+
+	[Theory]
+	[InlineData(GameProgress.GameMode.Original)]
+	[InlineData(GameProgress.GameMode.Neo)]
+	[InlineData(GameProgress.GameMode.Morpheus)]
+	public void EverySavedObjectOfTheSkippedModeKeepsItsDefault(GameProgress.GameMode skipped)
+	{
+		Game.ToGame(2);
+		foreach (var saved in SavedObjects()) saved.set();
+		GameProgress.Instance.currentTime[0] = 100;
+		var stream = new MemoryStream();
+		GameProgress.Instance.BinaryWriterPushData(new BinaryWriter(stream));
+		Game.ToGame(2);
+		var objects = SavedObjects();
+		Assert.Equal(13, objects.Select(o => o.item.GetType()).Distinct().Count());
+		bool[] before = objects.Select(o => o.saved()).ToArray();
+		GameProgress.noLoadOnReset = (int) skipped;
+		Load(stream.ToArray(), false);
+		Assert.Equal("", string.Join(", ", objects.Where((o, i) => o.saved() != (o.mode == skipped ? before[i] : true)).Select(o => o.item.name)));
 		Assert.Equal(-1, GameProgress.noLoadOnReset);
 	}
 }

@@ -3,18 +3,16 @@ namespace GamepadStandIn
 {
     public static class Gamepad
     {
-        public static float LowFrequency { get; private set; }
-        public static float HighFrequency { get; private set; }
-        public static float Duration { get; private set; }
+        static float lowFrequency, highFrequency, duration;
 
         /// <summary>
         /// Runs the low and high frequency motors (0 to 1) for duration seconds.
         /// </summary>
         public static void SetRumble(float low, float high, float duration)
         {
-            LowFrequency = low;
-            HighFrequency = high;
-            Duration = duration;
+            lowFrequency = low;
+            highFrequency = high;
+            Gamepad.duration = duration;
         }
     }
 }

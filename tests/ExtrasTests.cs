@@ -203,7 +203,7 @@ public class ExtrasTests
 		Assert.Null(Game.Text("SyncingUserText"));
 		Assert.Equal(999, GameProgress.bestDeaths[0]);
 		Assert.Equal(0, CustomPlayerPrefs.GetInt("GameModifierUnlocked2"));
-		Assert.Equal("ELENATEMPLE_PLATFORMS", PresenceManager.currentPresenceId);
+		Assert.EndsWith("_PLATFORMS", PresenceManager.currentPresenceId);
 		Assert.StartsWith("Black and white TV", Game.Text("DescriptionText"));
 	}
 

@@ -105,6 +105,16 @@ static class Game
 		Frames(10);
 	}
 
+	/// <summary>Opens the pause menu and submits its item (0 Continue, 1 Options, 2 Restart, 3 Exit), then waits.</summary>
+	public static void PauseMenu(int item, int wait = 20)
+	{
+		Press("Pause");
+		Frames(40);
+		Menu("Vertical-", item);
+		Press("Submit");
+		Frames(wait);
+	}
+
 	/// <summary>A menu move: the input for one frame, then the menu's wait before it takes the next.</summary>
 	public static void Menu(string input, int times = 1, int wait = 20)
 	{

@@ -135,11 +135,7 @@ public class MusicTests
 		Game.ToGame();
 		Game.Hold("ZoomIn", 60);
 		float zoom = PlatformCamera.orthographicSize;
-		Game.Press("Pause");
-		Game.Frames(40);
-		Game.Menu("Vertical-", 3);
-		Game.Press("Submit");
-		Game.Frames(4);
+		Game.PauseMenu(3, 4);
 		Assert.Equal("Saving...", Game.Text("SaveText"));
 		Assert.EndsWith("Saving progress to disk", Game.Text("FPSText"));
 		Assert.StartsWith("Current: 60 FPS | Average: 60 FPS", Game.Text("FPSText"));

@@ -80,11 +80,7 @@ public class StartTests
 	public void PauseMenuOptionsStepTheVolumesAndCancelStepsBack()
 	{
 		Game.ToGame();
-		Game.Press("Pause");
-		Game.Frames(40);
-		Game.Menu("Vertical-");
-		Game.Press("Submit");
-		Game.Frames(20);
+		Game.PauseMenu(1);
 		Assert.NotNull(Game.Text("SoundBtnText"));
 		Game.Menu("Horizontal-");
 		Assert.Equal("Sound: 4/5", Game.Text("SoundBtnText"));
@@ -107,11 +103,7 @@ public class StartTests
 	{
 		Game.ToGame();
 		GameProgress old = GameProgress.Instance;
-		Game.Press("Pause");
-		Game.Frames(40);
-		Game.Menu("Vertical-", 2);
-		Game.Press("Submit");
-		Game.Frames(20);
+		Game.PauseMenu(2);
 		Assert.NotNull(Game.Text("RestartMessage"));
 		Game.Menu("Vertical-");
 		Game.Press("Submit");
@@ -124,11 +116,7 @@ public class StartTests
 	public void ExitSavesAndFadesBackToTheSelection()
 	{
 		Game.ToGame();
-		Game.Press("Pause");
-		Game.Frames(40);
-		Game.Menu("Vertical-", 3);
-		Game.Press("Submit");
-		Game.Frames(20);
+		Game.PauseMenu(3);
 		Assert.NotNull(Game.Text("ExitMessage"));
 		Game.Menu("Vertical-");
 		Game.Press("Submit");

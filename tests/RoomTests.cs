@@ -43,8 +43,9 @@ public class RoomTests
 	{
 		Game.ToGame(0);
 		Transform platform = In<PlatformPressure>("Original lift").transform;
-		Player p = DropAt(965, 1075);
-		Game.Frames(100);
+		Player p = DropAt(942, 1068);
+		Game.Hold("Horizontal", 20); // walks onto it and lets go
+		Game.Frames(130);
 		Assert.Equal(1148, p.transform.position.y, 0);
 		Assert.Equal(1137, platform.position.y, 0);
 		Game.Hold("Horizontal", 45);

@@ -134,7 +134,8 @@ namespace UnityEngine
 					{
 						float up = b1.y - a0.y, down = a1.y - b0.y;
 						body.position += new Vector2(0, up < down ? up : -down);
-						if (up < down && body.velocity.y < 0) body.velocity = new Vector2(body.velocity.x, 0);
+						// Carried up by what it rests on: the same friction as resting on it in Move.
+						if (up < down && body.velocity.y < 0) body.velocity = new Vector2(body.velocity.x * 0.8f, 0);
 					}
 					else
 					{

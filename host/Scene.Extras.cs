@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -87,7 +88,8 @@ public static partial class GameScene
 		c.resultsContainer = Ui("ContestResults", c.transform, false);
 		Picture("ContestResultsBackground", c.resultsContainer.transform);
 		c.resultsText = Label("ContestResultsText", c.resultsContainer.transform);
-		c.secretScrolls = gameContainer.GetComponentsInChildren<Amulet>(true);
+		// The chalice and the golden spider are amulets but no scrolls.
+		c.secretScrolls = gameContainer.GetComponentsInChildren<Amulet>(true).Where(a => a != progress.chalice && a != progress.goldenSpider).ToArray();
 	}
 
 	/// <summary>The dialogs the platform layers open: controller disconnected, sign-in required, user signed out.</summary>

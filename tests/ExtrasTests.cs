@@ -129,6 +129,7 @@ public class ExtrasTests
 			coin.DoCollect(player);
 		GameProgress.Instance.Gems = 2;
 		counter.secretScrolls[0].collected = true;
+		GameProgress.Instance.chalice.collected = GameProgress.Instance.goldenSpider.collected = true; // no scrolls: they score nothing
 		SetContestTime(counter, 0.5f);
 		Game.Frames(40);
 		Assert.Equal("00:00", Game.Text("ContestTime"));

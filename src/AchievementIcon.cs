@@ -32,7 +32,8 @@ public class AchievementIcon : MonoBehaviour
     /// </summary>
     private void CreateProgressDuplicate()
     {
-        GameObject imageObject = GameObject.Instantiate(new GameObject(), transform);
+        GameObject imageObject = new GameObject();
+        imageObject.transform.SetParent(transform, false);
         imageObject.transform.localPosition = Vector3.zero;
         progressIcon = imageObject.AddComponent<UnityEngine.UI.Image>();
         progressIcon.sprite = unlockedSprite;

@@ -22,10 +22,8 @@ public class AchievementTrigger : MonoBehaviour
 
 	void OnCollisionEnter2D(Collision2D collision)
 	{
-		Debug.Log("Collision entered: " + collision.otherCollider.tag);
-		// Tests otherCollider, which in a Collision2D is this object's own collider, not the one
-		// that hit it.
-		if ((collision.enabled && collision.otherCollider.CompareTag("Player")) || (bulletCollision && collision.otherCollider.CompareTag("Bullet")))
+		Debug.Log("Collision entered: " + collision.collider.tag);
+		if ((collision.enabled && collision.collider.CompareTag("Player")) || (bulletCollision && collision.collider.CompareTag("Bullet")))
 		{
 			AchievementsManager.Instance.UnlockAchievement(id);
 		}

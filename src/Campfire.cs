@@ -48,7 +48,7 @@ public class Campfire : MonoBehaviour {
 			}
 			GameProgress.Instance.SaveProgressWithLimitedLives();
 			myAnim.SetBool("Lit", true);
-			myAudio.time = 0.9f;
+			myAudio.time = triggerSoundsStart;
 			myAudio.Play();
 			if (previousCampfire != null && previousCampfire != this) {
 				previousCampfire.PutOut();

@@ -37,7 +37,8 @@ public class CollectTrigger : MonoBehaviour
                     if (chest.holdsGem)
                         GameProgress.Instance.CollectGem(null, true);
                     else
-                        GameProgress.Instance.CollectCoin(null, true, chest.coinPrefab.GetComponent<Coin>().coinType);
+                        for (int i = 0; i < chest.coinsCount; i++)
+                            GameProgress.Instance.CollectCoin(null, true, chest.coinPrefab.GetComponent<Coin>().coinType);
                 }
                 else
                 {

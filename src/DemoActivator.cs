@@ -101,8 +101,7 @@ public class DemoActivator : MonoBehaviour
 		}
 		else
 		{
-			// Translate takes the difference so the object lands at newPos in local terms.
-			objectToActivate.transform.Translate(newPos - objectToActivate.transform.localPosition);
+			objectToActivate.transform.localPosition = newPos;
 		}
 	}
 }

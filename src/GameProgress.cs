@@ -1121,7 +1121,14 @@ public class GameProgress : MonoBehaviour
             FileStream file = File.OpenRead(Application.persistentDataPath + userId + "/progress.dat");
             BinaryReader reader = new BinaryReader(file);
 
-            BinaryReaderPullData(reader, file);
+            // A file cut short inside a section loads what it holds; the rest keep their defaults.
+            try
+            {
+                BinaryReaderPullData(reader, file);
+            }
+            catch (EndOfStreamException)
+            {
+            }
 
             CloseSaveFile(file, reader);
         }

@@ -61,7 +61,7 @@ public class Guardian : Collectible {
 					{
 						moveSound.Play();
 					}
-					else if (activatedPlates == pressurePlates.Length)
+					if (activatedPlates == pressurePlates.Length)
 					{
 						soundWaitTime = pressurePlates[i].transitionTime;
 					}

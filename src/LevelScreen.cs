@@ -73,6 +73,7 @@ public class LevelScreen : MonoBehaviour
 		else
 		{
 			Debug.LogWarning("Missing completed icon from level screen: " + name);
+			hasCompletedIcon = false;
 		}
 
 		GameProgress.Instance.RegisterLevelScreen(this);

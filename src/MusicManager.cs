@@ -401,8 +401,9 @@ public class MusicManager : MonoBehaviour {
 				// with one tag the same one is picked again.
 				if(IsForcedTag(currentTag))
 				{
-					oldTag = currentTag;
+					MusicTag forcedTag = currentTag;
 					PlaySong(shuffleList[shuffleIndex]);
+					oldTag = forcedTag;
 					int tagIndex = Random.Range(0, currentTags.Length);
 					currentTag = currentTags[tagIndex];
 					if(oldTag == currentTag)

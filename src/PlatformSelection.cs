@@ -1349,7 +1349,14 @@ public class PlatformSelection : MonoBehaviour
             FileStream fileStream = File.OpenRead(Application.persistentDataPath + userAppend + "/settings.dat");
             BinaryReader reader = new BinaryReader(fileStream);
 
-            BinaryReaderPullData(reader);
+            // A file cut short inside a section loads what it holds; the rest keep their values.
+            try
+            {
+                BinaryReaderPullData(reader);
+            }
+            catch (EndOfStreamException)
+            {
+            }
 
             Debug.Log("Loaded settings: soundVol=" + CustomPlayerPrefs.GetInt("SoundVol", -1) + " musicVol=" + CustomPlayerPrefs.GetInt("MusicVol", -1) + " platform=" + CustomPlayerPrefs.GetInt("SelectedPlatform", -1) + " seed=" + CustomPlayerPrefs.GetInt("RandomizeSeed", -1));
 

@@ -127,6 +127,9 @@ public class PressurePlate : MonoBehaviour
             SpriteRenderer sprite = target.GetComponent<SpriteRenderer>();
             sprite.size = newSize;
 
+            if (handleCollider && target.GetComponent<Collider2D>() != null)
+                target.GetComponent<Collider2D>().enabled = activateCollider;
+
             if (!ignorePosition)
             {
                 if (useLocalPosition)

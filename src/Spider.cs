@@ -71,7 +71,7 @@ public class Spider : Damager
             // Moving clears moveTowardsEnd when the end is reached; that marks arrival, so the
             // parent snaps to the end and walking stops.
             if (!movingComponent.moveTowardsEnd) {
-                transform.parent.position = movingComponent.endPos;
+                transform.parent.localPosition = movingComponent.endPos;
                 movingComponent.enabled = false;
                 anim.SetBool("Walk", false);
             }

@@ -62,6 +62,16 @@ public class CollectibleTests
 	}
 
 	[Fact]
+	public void ACollectTriggerOnAChestCountsEachOfItsCoins()
+	{
+		Game.ToGame(0);
+		CollectTrigger trigger = Game.Find<CollectTrigger>();
+		trigger.collectible = Named<Chest>("ChestCoins");
+		Game.Touch(trigger, 150);
+		Assert.Equal(3, Progress.CoinsCollected);
+	}
+
+	[Fact]
 	public void ScrollGuardianAndPlatesOpenTheirWallsInTurn()
 	{
 		Game.ToGame(0);

@@ -204,6 +204,23 @@ public class PlayerTests
 		Assert.False(Game.Find<Scorpion>().isDead);
 	}
 
+	[Fact]
+	public void ASpiderHungUnderAMovedParentStopsOnItsTarget()
+	{
+		ToGame(0);
+		P.transform.position = new Vector3(-610, 1068, 0);
+		Game.Frames(100);
+		Transform thread = Game.Find<Spider>().transform.parent;
+		GameObject holder = new GameObject("Holder");
+		holder.transform.position = new Vector3(100, 50, 0);
+		thread.SetParent(holder.transform, true);
+		Moving walk = thread.GetComponent<Moving>();
+		WalkTo(-690);
+		for (int i = 0; i < 600 && walk.enabled; i++) Game.Frames(1);
+		Assert.Equal(-680, thread.position.x, 1);
+		Assert.Equal(1068, thread.position.y, 1);
+	}
+
 	/// <summary>Left (in Morpheus past the campfire into the thorns of the next room) until dead, then until back or reloaded.</summary>
 	static void Die(int late = 15)
 	{

@@ -56,6 +56,16 @@ public class RoomTests
 		Assert.True(Unlocked(ID.ProfessionalsOnly));
 	}
 
+	[Fact]
+	public void ASolidAchievementColliderUnlocksWhenThePlayerRunsIntoIt()
+	{
+		Game.ToGame(0);
+		In<AchievementTrigger>("Original lift").GetComponent<Collider2D>().isTrigger = false;
+		DropAt(1040, 1148);
+		Game.Hold("Horizontal", 40);
+		Assert.True(Unlocked(ID.ProfessionalsOnly));
+	}
+
 	[Theory]
 	[InlineData(-130, -1)]
 	[InlineData(-110, 0)]
@@ -149,6 +159,17 @@ public class RoomTests
 		room.UpdateGUIIcons();
 		Assert.Equal(completed, room.completed);
 		Assert.Equal(completed, room.completedIcon.activeSelf);
+	}
+
+	[Fact]
+	public void ARoomWithoutACompletedIconIsStillCountedWhenEntered()
+	{
+		Game.Start();
+		PlatformSelection.instance.gameContainer.GetComponentsInChildren<LevelScreen>(true).First(l => l.name == "Original west").completedIcon = null;
+		Game.ToGame(0, false);
+		Game.Hold("Horizontal-", 40);
+		Game.Frames(90);
+		Assert.Equal(1, GameProgress.Instance.currentRooms[0]);
 	}
 
 	[Fact]

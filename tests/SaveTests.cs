@@ -91,6 +91,20 @@ public class SaveTests
 		Assert.False(Game.Named<Door>("Door1").opened);
 	}
 
+	[Fact]
+	public void APressedPlateThatHandlesItsWallsColliderSetsItOnLoad()
+	{
+		Game.ToGame();
+		Game.Named<PressurePlate>("FloorPlate").activated = true;
+		var stream = new MemoryStream();
+		GameProgress.Instance.BinaryWriterPushData(new BinaryWriter(stream));
+		Game.ToGame();
+		PressurePlate plate = Game.Named<PressurePlate>("FloorPlate");
+		(plate.handleCollider, plate.activateCollider) = (true, false);
+		Load(stream.ToArray(), false);
+		Assert.False(plate.target.GetComponent<Collider2D>().enabled);
+	}
+
 	static IEnumerable<(Component item, Func<bool> saved, Action set, GameProgress.GameMode mode)> Rows<T>(Func<T, bool> saved, Action<T> set, Func<T, GameProgress.GameMode> mode) where T : Component
 	{
 		return UnityEngine.Object.FindObjectsOfType<T>().Select(c => ((Component) c, (Func<bool>) (() => saved(c)), (Action) (() => set(c)), mode(c)));
@@ -169,6 +183,20 @@ public class SettingsAndFallbackTests
 		Assert.Equal(0, CustomPlayerPrefs.GetInt("GameModifierUnlocked3"));
 		Game.Find<PlatformSelection>().audioMixer.GetFloat("SoundVol", out float decibels);
 		Assert.Equal(-15f, decibels);
+	}
+
+	[Fact]
+	public void FilesCutShortInsideASectionStillLetTheGameStartAndSaveAgain()
+	{
+		string data = Fresh(), progress = Path.Combine(data, "progress.dat");
+		File.WriteAllBytes(Path.Combine(data, "settings.dat"), BitConverter.GetBytes(2).Concat(new byte[2]).ToArray());
+		File.WriteAllBytes(progress, BitConverter.GetBytes(1).Concat(BitConverter.GetBytes(0)).ToArray()); // one coin, its flag cut off
+		Game.Start(data);
+		Game.ToGame(0, false);
+		Assert.Equal(2, CustomPlayerPrefs.GetInt("SoundVol", -1));
+		Game.Hold("Horizontal", 120);
+		for (int i = 0; i < 1500 && new FileInfo(progress).Length == 8; i++) Game.Frames(1);
+		Assert.True(new FileInfo(progress).Length > 8);
 	}
 
 	[Fact]

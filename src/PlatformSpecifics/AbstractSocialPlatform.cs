@@ -24,7 +24,7 @@ namespace PlatformSpecifics
         // Callbacks that will be called once with their own event callbacks respectively.
         protected Action<bool> actionOnCurrentUserStatsReceived;
         /// <summary>
-        /// One-shot callbacks: each is invoked once, then cleared, so a later request cannot fire
+        /// One-shot callbacks: each is cleared, then invoked once, so a later request cannot fire
         /// an earlier caller's callback.
         /// </summary>
         protected Action<bool> actionOnCurrentUserStatsSaved;
@@ -183,13 +183,13 @@ namespace PlatformSpecifics
                     "Current user stats received =>" +
                     "    iOK=" + resultOk);
 
-            // The one-shot callback runs before the public event and is cleared afterwards. A
-            // callback that starts a new request inside itself would therefore have the new
-            // callback wiped.
+            // The one-shot callback is cleared before it runs, then the public event follows. A
+            // callback that starts a new request inside itself keeps the new callback.
             if (actionOnCurrentUserStatsReceived != null)
             {
-                actionOnCurrentUserStatsReceived(resultOk);
+                Action<bool> action = actionOnCurrentUserStatsReceived;
                 actionOnCurrentUserStatsReceived = null;
+                action(resultOk);
             }
 
             if (OnCurrentUserStatsReceived != null)
@@ -209,11 +209,12 @@ namespace PlatformSpecifics
                     "Current user stats saved =>" +
                     "    iOK=" + resultOk);
 
-            // Same order as for received stats: one-shot callback, clear, then the event.
+            // Same order as for received stats: clear, one-shot callback, then the event.
             if (actionOnCurrentUserStatsSaved != null)
             {
-                actionOnCurrentUserStatsSaved(resultOk);
+                Action<bool> action = actionOnCurrentUserStatsSaved;
                 actionOnCurrentUserStatsSaved = null;
+                action(resultOk);
             }
 
 

@@ -110,7 +110,7 @@ public class CameraFollow : MonoBehaviour
 
         // Moves only when both follow points have left the current column, or the row changed; 5
         // units absorbs float error.
-        if (((Mathf.Abs(targetFrontX - transform.position.x) > 5.0f && Mathf.Abs(targetBackX - transform.position.x) > 5.0f) || Mathf.Abs(targetY - transform.position.y) > 5.0f))
+        if ((Mathf.Abs(targetFrontX - transform.position.x) > 5.0f && Mathf.Abs(targetBackX - transform.position.x) > 5.0f) || Mathf.Abs(targetY - transform.position.y) > 5.0f)
         {
             if (snap)
                 transform.position = new Vector3(targetBackX, targetY, transform.position.z);

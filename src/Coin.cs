@@ -41,10 +41,7 @@ public class Coin : Collectible {
 			bool accepted = true;
 			foreach (Coin coin in coins)
 			{
-				if (tryId != coin.coinId)
-				{
-				}
-				else
+				if (tryId == coin.coinId)
 				{
 					accepted = false;
 					break;

@@ -48,7 +48,7 @@ public abstract class Container : Collectible {
 		if (contentPrefab != null) 
 		{
 			// instantiate content
-			content = Object.Instantiate(contentPrefab) as GameObject;
+			content = Object.Instantiate(contentPrefab);
 			// Runs right after spawning, before positioning, so that subclasses can change the
 			// content first.
 			OnPostInstantiate();

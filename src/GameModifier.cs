@@ -48,7 +48,7 @@ public class GameModifier : MonoBehaviour
 	public void Initialize()
 	{
 		// Any nonzero stored value means unlocked.
-		isUnlocked = (CustomPlayerPrefs.GetInt("GameModifierUnlocked" + (int)modifierType, 0) == 0) ? false : true;
+		isUnlocked = CustomPlayerPrefs.GetInt("GameModifierUnlocked" + (int)modifierType, 0) != 0;
 		gameModifiers[(int)modifierType] = this;
 		// Locked modifiers always show the locked image regardless of isActive.
 		icon.sprite = isUnlocked ? (isActive ? unlockedImage : inactiveImage) : lockedImage;

@@ -91,9 +91,9 @@ public class Guardian : Collectible {
 		// Arrows hide once the coins for this guardian's mode reach itemsCount. Without coins,
 		// Original compares gems and Neo compares orb sockets; other modes never hide the arrows
 		// here.
-		if ((needsCoins && (int)itemsCount <= GameProgress.Instance.GetCoinsForGameMode(guardianType)) ||
-			(!needsCoins && guardianType == GameProgress.GameMode.Original && (int)itemsCount <= GameProgress.Instance.Gems) ||
-			(!needsCoins && guardianType == GameProgress.GameMode.Neo && (int)itemsCount <= GameProgress.Instance.orbSocketsCollected))
+		if ((needsCoins && itemsCount <= GameProgress.Instance.GetCoinsForGameMode(guardianType)) ||
+			(!needsCoins && guardianType == GameProgress.GameMode.Original && itemsCount <= GameProgress.Instance.Gems) ||
+			(!needsCoins && guardianType == GameProgress.GameMode.Neo && itemsCount <= GameProgress.Instance.orbSocketsCollected))
 		{
 			arrowsContainer.SetActive(false);
 		}

@@ -37,7 +37,7 @@ public class LevelScreen : MonoBehaviour
 	private void Awake()
 	{
 		// Removed in OnDestroy. An equal delegate on the same method unsubscribes it.
-		CameraFollow.ScreenChange += new CameraFollow.OnScreenChange(OnScreenChange);
+		CameraFollow.ScreenChange += OnScreenChange;
 
 		myPos = new Vector2(transform.position.x, transform.position.y);
 		enemies = new List<Damager>();
@@ -55,7 +55,7 @@ public class LevelScreen : MonoBehaviour
 			{
 				// Replaces the prefab reference with the instance, parented to the container for
 				// its game mode.
-				completedIcon = Instantiate(completedIcon) as GameObject;
+				completedIcon = Instantiate(completedIcon);
 
 				if(levelType == GameProgress.GameMode.Neo)
 					completedIcon.transform.SetParent(GUIManager.Instance.completedIconsContainerNeo.transform);
@@ -273,7 +273,7 @@ public class LevelScreen : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		CameraFollow.ScreenChange -= new CameraFollow.OnScreenChange(OnScreenChange);
+		CameraFollow.ScreenChange -= OnScreenChange;
 	}
 
 	#region Id

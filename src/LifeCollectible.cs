@@ -98,10 +98,7 @@ public class LifeCollectible : Collectible
             bool accepted = true;
             foreach (LifeCollectible lifeCollectible in lifeCollectibles)
             {
-                if (tryId != lifeCollectible.lifeCollectibleId)
-                {
-                }
-                else
+                if (tryId == lifeCollectible.lifeCollectibleId)
                 {
                     accepted = false;
                     break;

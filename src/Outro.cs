@@ -148,7 +148,7 @@ public class Outro : MonoBehaviour {
 		// this one.
 		yield return new WaitForSecondsRealtime (1);
 
-		while((!CustomInput.GetButtonUp("Submit") && !CustomInput.GetButtonUp("Cancel") && !CustomInput.GetButtonUp("Fire1")))
+		while(!CustomInput.GetButtonUp("Submit") && !CustomInput.GetButtonUp("Cancel") && !CustomInput.GetButtonUp("Fire1"))
 		{
 			yield return null;
 		}
@@ -162,7 +162,7 @@ public class Outro : MonoBehaviour {
 
 		yield return new WaitForSecondsRealtime (1);
 
-		while((!CustomInput.GetButtonUp("Submit") && !CustomInput.GetButtonUp("Cancel") && !CustomInput.GetButtonUp("Fire1")))
+		while(!CustomInput.GetButtonUp("Submit") && !CustomInput.GetButtonUp("Cancel") && !CustomInput.GetButtonUp("Fire1"))
 		{
 			yield return null;
 		}
@@ -196,7 +196,7 @@ public class Outro : MonoBehaviour {
 
 			yield return new WaitForSecondsRealtime (1);
 
-			while((!CustomInput.GetButtonUp("Submit") && !CustomInput.GetButtonUp("Cancel") && !CustomInput.GetButtonUp("Fire1")))
+			while(!CustomInput.GetButtonUp("Submit") && !CustomInput.GetButtonUp("Cancel") && !CustomInput.GetButtonUp("Fire1"))
 			{
 				yield return null;
 			}

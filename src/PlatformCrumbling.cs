@@ -14,7 +14,7 @@ public class PlatformCrumbling : Respawnable {
     protected Coroutine lastAutoRespawn;
 
     protected override void Start() {
-        anim = base.gameObject.GetComponent<Animator>();
+        anim = gameObject.GetComponent<Animator>();
         isCrumbling = false;
 
         base.Start();

@@ -1270,7 +1270,7 @@ public class PlatformSelection : MonoBehaviour
         writer.Write(GameProgress.bestEnemies[1]);
         writer.Write(GameProgress.bestJumps[1]);
         writer.Write(CustomPlayerPrefs.GetInt("RandomizeSeedNeo", GameProgress.randomizeSeedNeo));
-        writer.Write(CustomPlayerPrefs.GetInt("LastGameMode", (int)0));
+        writer.Write(CustomPlayerPrefs.GetInt("LastGameMode", 0));
         writer.Write(GameProgress.bestOrbs[1]);
         writer.Write(GameProgress.bestTime[2]);
         writer.Write(GameProgress.bestDeaths[2]);
@@ -1311,7 +1311,7 @@ public class PlatformSelection : MonoBehaviour
 
         using (MemoryStream stream = new MemoryStream(saveDataSize))
         {
-            BinaryWriter writer = new BinaryWriter((Stream)stream);
+            BinaryWriter writer = new BinaryWriter(stream);
 
             writer.Write(saveDataVersion);
 

@@ -329,7 +329,7 @@ public class PlayerControl : MonoBehaviour
 		//Gamecube controller compatibility
 		if (VibrationManager.usingController && Mathf.Abs(horizontal) < 0.35f)
 		{
-			if (((horizontal < 0 && facingRight) || (horizontal > 0 && !facingRight)))
+			if ((horizontal < 0 && facingRight) || (horizontal > 0 && !facingRight))
 				horizontal = 0;
 		}
 
@@ -462,7 +462,7 @@ public class PlayerControl : MonoBehaviour
 
 
 			// Create the Bullet from the Bullet Prefab
-			var bullet = (GameObject) Instantiate(bulletShot);
+			var bullet = Instantiate(bulletShot);
 
 
 			//Spawn the bullet above the player's gun

@@ -43,7 +43,7 @@ public class UserSignedOutMessage : MonoBehaviour
 			return;
 		}
 		instance = this;
-		base.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 	}
 
 	public static void Show()
@@ -82,7 +82,7 @@ public class UserSignedOutMessage : MonoBehaviour
 			saveWaitTime -= Time.unscaledDeltaTime;
 			// While "saving" is shown, it waits at least saveWaitTime and until the save icon has
 			// hidden.
-			if (!(saveWaitTime >= 0f) && !SaveIcon.instance.saveContainer.activeSelf)
+			if (saveWaitTime < 0f && !SaveIcon.instance.saveContainer.activeSelf)
 			{
 				ShowSaved(true);
 			}
@@ -94,13 +94,13 @@ public class UserSignedOutMessage : MonoBehaviour
 			return;
 		}
 		// Pressing only shows the pressed state. The exit happens on release.
-		if (CustomInput.GetButtonDown("Submit", base.gameObject))
+		if (CustomInput.GetButtonDown("Submit", gameObject))
 		{
 			exitButton.GetComponent<CustomButton>().SetPressedState();
 			GetComponent<AudioSource>().PlayOneShot(buttonPressSound);
 			return;
 		}
-		if (CustomInput.GetButtonUp("Submit", base.gameObject))
+		if (CustomInput.GetButtonUp("Submit", gameObject))
 		{
 			exitButton.GetComponent<CustomButton>().SetHighlightedState();
 			exiting = true;
@@ -117,7 +117,7 @@ public class UserSignedOutMessage : MonoBehaviour
 		// Waits one frame so the exiting text is shown before the reload. The audio pitch, time
 		// scale and GUI flags are reset because they outlive the scene load.
 		yield return null;
-		CustomInput.RegisterModal(base.gameObject, false);
+		CustomInput.RegisterModal(gameObject, false);
 		audioMixer.SetFloat("SfxPitch", 1f);
 		Time.timeScale = 1f;
 		GUIManager.guiShown = false;
@@ -125,7 +125,7 @@ public class UserSignedOutMessage : MonoBehaviour
 		PlatformSelection.straightToSelection = true;
 		SceneManager.LoadScene("Game");
 		yield return null;
-		base.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 		exiting = false;
 		if (progressChanged)
 		{

@@ -16,7 +16,7 @@ namespace PlatformSpecifics.DummySocialWrapper
         {
             get
             {
-                return ((object)steamAchievementsIDs[idIdx]);
+                return steamAchievementsIDs[idIdx];
             }
         }
         #endregion

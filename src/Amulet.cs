@@ -115,9 +115,9 @@ public class Amulet : Collectible
             {
                 linkedContainer.SetActive(activateContainer);
             }
-            foreach (Animator anim in shines)
+            foreach (Animator shine in shines)
             {
-                anim.gameObject.SetActive(false);
+                shine.gameObject.SetActive(false);
             }
             GameProgress.Instance.CollectAmulet(this, false);
         }
@@ -153,9 +153,9 @@ public class Amulet : Collectible
             yield return new WaitForSeconds(Random.Range(shineMinTime, shineMaxTime));
         }
         // if collected, deactivate objects
-        foreach (Animator anim in shines)
+        foreach (Animator shine in shines)
         {
-            anim.gameObject.SetActive(false);
+            shine.gameObject.SetActive(false);
         }
     }
 }

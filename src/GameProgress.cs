@@ -387,17 +387,17 @@ public class GameProgress : MonoBehaviour
     /// </summary>
     public void CollectCoin(Coin coin, bool save = true, GameMode mode = GameMode.Original)
     {
-        GameMode check = mode;
+        GameMode coinMode = mode;
         if (coin != null)
         {
-            check = coin.coinType;
+            coinMode = coin.coinType;
         }
 
-        if (check == GameMode.Neo)
+        if (coinMode == GameMode.Neo)
         {
             coinsCollectedNeo++;
         }
-        else if (check == GameMode.Morpheus)
+        else if (coinMode == GameMode.Morpheus)
         {
             coinsCollectedMorpheus++;
         }
@@ -413,7 +413,7 @@ public class GameProgress : MonoBehaviour
             guardian.UpdateStatus();
         }
         // The Original achievement checks are nested, so Hoarder also requires at least 99 coins.
-        if (check == GameMode.Original)
+        if (coinMode == GameMode.Original)
         {
             if (coinsCollected >= 5)
             {
@@ -428,14 +428,14 @@ public class GameProgress : MonoBehaviour
                 }
             }
         }
-        else if (check == GameMode.Neo)
+        else if (coinMode == GameMode.Neo)
         {
             if (coinsCollectedNeo >= totalCoinsNeo)
             {
                 JalroVio.AchievementsManager.Instance.UnlockAchievement(JalroVio.AchievementsManager.AchievementID.NeoHoarder, true);
             }
         }
-        else if (check == GameMode.Morpheus)
+        else if (coinMode == GameMode.Morpheus)
         {
             if (coinsCollectedMorpheus >= totalCoinsMorpheus)
             {
@@ -1769,13 +1769,13 @@ public class GameProgress : MonoBehaviour
             return;
         }
 
-        for (int gameMode = 0; gameMode < 3; gameMode++)
+        for (int mode = 0; mode < 3; mode++)
         {
             for (int i = 0; i < 5; i++)
             {
-                if (noLoadOnReset != gameMode)
+                if (noLoadOnReset != mode)
                 {
-                    gameModifiersActive[gameMode][i] = reader.ReadBoolean();
+                    gameModifiersActive[mode][i] = reader.ReadBoolean();
                 }
                 else
                 {

@@ -1409,27 +1409,27 @@ public class PlatformSelection : MonoBehaviour
     /// </summary>
     protected void BinaryReaderPullData(BinaryReader reader)
     {
-        int l;
+        int value;
 
-        l = reader.ReadInt32();
-        CustomPlayerPrefs.SetInt("SoundVol", l);
+        value = reader.ReadInt32();
+        CustomPlayerPrefs.SetInt("SoundVol", value);
         // Maps a 0..5 volume step to mixer decibels at 5 dB per step: 5 gives 0 dB, 4 gives -5 dB,
         // 1 gives -20 dB, and 0 goes to -80 dB so the channel is muted rather than only quieter.
-        audioMixer.SetFloat("SoundVol", l == 0 ? -80f : -5f * (5 - l));
-        Debug.Log("READ SETTINGS SOUND VOLUME: " + l);
+        audioMixer.SetFloat("SoundVol", value == 0 ? -80f : -5f * (5 - value));
+        Debug.Log("READ SETTINGS SOUND VOLUME: " + value);
 
-        l = reader.ReadInt32();
-        CustomPlayerPrefs.SetInt("MusicVol", l);
-        audioMixer.SetFloat("MusicVol", l == 0 ? -80f : -5f * (5 - l));
-        Debug.Log("READ SETTINGS MUSIC VOLUME: " + l);
+        value = reader.ReadInt32();
+        CustomPlayerPrefs.SetInt("MusicVol", value);
+        audioMixer.SetFloat("MusicVol", value == 0 ? -80f : -5f * (5 - value));
+        Debug.Log("READ SETTINGS MUSIC VOLUME: " + value);
 
-        l = reader.ReadInt32();
-        CustomPlayerPrefs.SetInt("SelectedPlatform", l);
+        value = reader.ReadInt32();
+        CustomPlayerPrefs.SetInt("SelectedPlatform", value);
         Debug.Log("SELECTED PLATFORM: " + CustomPlayerPrefs.GetInt("SelectedPlatform", -1));
 
-        l = reader.ReadInt32();
-        CustomPlayerPrefs.SetInt("RandomizeSeed", l);
-        GameProgress.randomizeSeedOriginal = l;
+        value = reader.ReadInt32();
+        CustomPlayerPrefs.SetInt("RandomizeSeed", value);
+        GameProgress.randomizeSeedOriginal = value;
 
         if (reader.BaseStream.Position == reader.BaseStream.Length)
         {
@@ -1438,14 +1438,14 @@ public class PlatformSelection : MonoBehaviour
 
         // A stored best time under 10 seconds is taken as a record that was never set, and reading
         // stops there. Every later section is skipped, so those values stay as they are in memory.
-        float f = reader.ReadSingle();
+        float bestTime = reader.ReadSingle();
 
-        if (f < 10f)
+        if (bestTime < 10f)
         {
             return;
         }
 
-        GameProgress.bestTime[0] = f;
+        GameProgress.bestTime[0] = bestTime;
         GameProgress.bestDeaths[0] = reader.ReadInt32();
         GameProgress.bestCoins[0] = reader.ReadInt32();
         GameProgress.bestScrolls[0] = reader.ReadInt32();
@@ -1468,14 +1468,14 @@ public class PlatformSelection : MonoBehaviour
             return;
         }
 
-        f = reader.ReadSingle();
+        bestTime = reader.ReadSingle();
 
-        if (f < 10f)
+        if (bestTime < 10f)
         {
             return;
         }
 
-        GameProgress.bestTime[1] = f;
+        GameProgress.bestTime[1] = bestTime;
         GameProgress.bestDeaths[1] = reader.ReadInt32();
         GameProgress.bestCoins[1] = reader.ReadInt32();
         GameProgress.bestScrolls[1] = reader.ReadInt32();
@@ -1483,9 +1483,9 @@ public class PlatformSelection : MonoBehaviour
         GameProgress.bestShots[1] = reader.ReadInt32();
         GameProgress.bestEnemies[1] = reader.ReadInt32();
         GameProgress.bestJumps[1] = reader.ReadInt32();
-        l = reader.ReadInt32();
-        CustomPlayerPrefs.SetInt("RandomizeSeedNeo", l);
-        GameProgress.randomizeSeedNeo = l;
+        value = reader.ReadInt32();
+        CustomPlayerPrefs.SetInt("RandomizeSeedNeo", value);
+        GameProgress.randomizeSeedNeo = value;
 
         CustomPlayerPrefs.SetInt("LastGameMode", reader.ReadInt32());
 
@@ -1496,14 +1496,14 @@ public class PlatformSelection : MonoBehaviour
             return;
         }
 
-        f = reader.ReadSingle();
+        bestTime = reader.ReadSingle();
 
-        if (f < 10f)
+        if (bestTime < 10f)
         {
             return;
         }
 
-        GameProgress.bestTime[2] = f;
+        GameProgress.bestTime[2] = bestTime;
         GameProgress.bestDeaths[2] = reader.ReadInt32();
         GameProgress.bestCoins[2] = reader.ReadInt32();
         GameProgress.bestScrolls[2] = reader.ReadInt32();

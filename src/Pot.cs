@@ -24,12 +24,12 @@ public class Pot : Container
 
         // Original seed is the fallback for any coin mode other than Neo or Morpheus.
         int gameSeed = GameProgress.randomizeSeedOriginal;
-        GameProgress.GameMode newCoinType = coinPrefab.GetComponent<Coin>().coinType;
-        if(newCoinType == GameProgress.GameMode.Neo)
+        GameProgress.GameMode coinType = coinPrefab.GetComponent<Coin>().coinType;
+        if(coinType == GameProgress.GameMode.Neo)
         {
             gameSeed = GameProgress.randomizeSeedNeo;
         }
-        else if(newCoinType == GameProgress.GameMode.Morpheus)
+        else if(coinType == GameProgress.GameMode.Morpheus)
         {
             gameSeed = GameProgress.randomizeSeedMorpheus;
         }

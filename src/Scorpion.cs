@@ -27,9 +27,9 @@ public class Scorpion : Damager
         base.Die();
         
         // Only Moving components on this same object are stopped, not those on children.
-        Moving[] movingChildren = GetComponents<Moving>();
-        foreach(Moving movingChild in movingChildren){
-            movingChild.isMoving = false;
+        Moving[] movingComponents = GetComponents<Moving>();
+        foreach(Moving moving in movingComponents){
+            moving.isMoving = false;
         }
 
         if(flipOnDeath) GetComponent<SpriteRenderer>().flipY = true;

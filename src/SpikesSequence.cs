@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Sets up spikes so they rise one after another, each overlapping the next by overlapPeriod.
+/// Sets up spikes so they rise one after another, each overlapping the next by overlapTime.
 /// </summary>
 public class SpikesSequence : MonoBehaviour
 {

@@ -68,12 +68,12 @@ public class WallArrow : Respawnable {
 		
 		// The pull-back finishes at 70% of repositionTime before firing, e.g. interval 4 and 0.5
 		// gives 3.5 to 3.65.
-		float totalTime = fireInterval - repositionTime * 0.7f;
+		float endTime = fireInterval - repositionTime * 0.7f;
 		float startTime = fireInterval - repositionTime;
 
 		// Relies on Update advancing currentTime; the coroutine only reads it.
-		while (currentTime < totalTime) {
-			newPos.x = Mathf.Lerp(-1, -4, (currentTime - startTime) / (totalTime - startTime));
+		while (currentTime < endTime) {
+			newPos.x = Mathf.Lerp(-1, -4, (currentTime - startTime) / (endTime - startTime));
 			arrow.transform.localPosition = newPos;
 			yield return null;
 		}

@@ -33,9 +33,8 @@ public class SaveIcon : MonoBehaviour
 		lastHeight = Screen.height;
 		// Integer scale steps up every 400 px of height: 720 gives 580/400+1 = 2, and 1080 gives
 		// 940/400+1 = 3. Heights of 539 or less give 1.
-		int num = (Screen.height - 140) / 400 + 1;
-		Vector3 localScale = new Vector3(num, num, 1f);
-		saveContainer.GetComponent<RectTransform>().localScale = localScale;
+		int scale = (Screen.height - 140) / 400 + 1;
+		saveContainer.GetComponent<RectTransform>().localScale = new Vector3(scale, scale, 1f);
 	}
 
 	private void Update()
@@ -58,7 +57,7 @@ public class SaveIcon : MonoBehaviour
 			{
 				// This only arms the countdown. DelayedHide counts it down in unscaled time, so
 				// the indicator still hides while the game is paused.
-				instance.timeUntilHide = 0.8f;
+				instance.timeUntilHide = waitBeforeHide;
 			}
 		}
 	}

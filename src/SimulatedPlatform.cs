@@ -84,7 +84,7 @@ public class SimulatedPlatform : MonoBehaviour
 	/// Cycling order for MachineLeft/Right and the number keys. It differs from the enum order, and
 	/// the saved "SelectedPlatform" value is a position in this list.
 	/// </summary>
-	protected VirtualPlatform[] machinesInOrder = new VirtualPlatform[7]
+	protected VirtualPlatform[] machinesInOrder = new VirtualPlatform[]
 	{
 		VirtualPlatform.BlackWhiteTV,
 		VirtualPlatform.InvertedGreenPC,
@@ -120,24 +120,24 @@ public class SimulatedPlatform : MonoBehaviour
 
 	protected void ActivateSimulatedPlatform()
 	{
-		int num = (int)selectedPlatform;
+		int platformIndex = (int)selectedPlatform;
 		currentZoomSpeed = zoomSpeed;
 		shadowDisplay.SetActive(selectedPlatform == VirtualPlatform.SomeToyAdvanced);
 		guiShadowDisplay.SetActive(selectedPlatform == VirtualPlatform.SomeToyAdvanced);
 		// A null interlace sprite means the platform has no interlace pass.
-		interlaceCamera.SetActive(interlaceSprites[num] != null);
+		interlaceCamera.SetActive(interlaceSprites[platformIndex] != null);
 		if (interlaceCamera.activeSelf)
 		{
-			interlace.GetComponent<SpriteRenderer>().sprite = interlaceSprites[num];
+			interlace.GetComponent<SpriteRenderer>().sprite = interlaceSprites[platformIndex];
 		}
-		GetComponent<Camera>().backgroundColor = bgColors[num];
-		guiDisplayBg.GetComponent<Renderer>().material.color = bgColors[num];
-		display.GetComponent<Renderer>().material = materials[num];
-		guiDisplay.GetComponent<Renderer>().material = guiMaterials[num];
+		GetComponent<Camera>().backgroundColor = bgColors[platformIndex];
+		guiDisplayBg.GetComponent<Renderer>().material.color = bgColors[platformIndex];
+		display.GetComponent<Renderer>().material = materials[platformIndex];
+		guiDisplay.GetComponent<Renderer>().material = guiMaterials[platformIndex];
 		guiShadowDisplay.GetComponent<GUIShadow>().UpdateGUIMaterial();
 		for (int i = 0; i < platformCameras.Length; i++)
 		{
-			if (i == num)
+			if (i == platformIndex)
 			{
 				platformCameras[i].transform.parent.gameObject.SetActive(true);
 				// Must be set before UpdateOnScreenResolutionChange, which repositions the camera
@@ -161,12 +161,12 @@ public class SimulatedPlatform : MonoBehaviour
 		{
 			UpdateOnScreenResolutionChange();
 		}
-		int num = (int)selectedPlatform;
+		int platformIndex = (int)selectedPlatform;
 		if (CustomInput.GetButton("ZoomIn") || CustomInput.GetAxis("ZoomInTrigger") > 0.1f)
 		{
-			if (platformCameras[num].orthographicSize > minOrtho)
+			if (platformCameras[platformIndex].orthographicSize > minOrtho)
 			{
-				UpdateCameraOrthoSize(platformCameras[num].orthographicSize - currentZoomSpeed * Time.unscaledDeltaTime);
+				UpdateCameraOrthoSize(platformCameras[platformIndex].orthographicSize - currentZoomSpeed * Time.unscaledDeltaTime);
 				// Held zoom accelerates by about 2·dt of the current speed each frame, capped at 5
 				// × zoomSpeed. Releasing both zoom inputs resets it.
 				currentZoomSpeed = Mathf.Min(currentZoomSpeed + 2f * Time.unscaledDeltaTime * currentZoomSpeed, zoomSpeed * 5f);
@@ -174,9 +174,9 @@ public class SimulatedPlatform : MonoBehaviour
 		}
 		else if (CustomInput.GetButton("ZoomOut") || CustomInput.GetAxis("ZoomOutTrigger") > 0.1f)
 		{
-			if (platformCameras[num].orthographicSize < maxOrtho)
+			if (platformCameras[platformIndex].orthographicSize < maxOrtho)
 			{
-				UpdateCameraOrthoSize(platformCameras[num].orthographicSize + currentZoomSpeed * Time.unscaledDeltaTime);
+				UpdateCameraOrthoSize(platformCameras[platformIndex].orthographicSize + currentZoomSpeed * Time.unscaledDeltaTime);
 				currentZoomSpeed = Mathf.Min(currentZoomSpeed + 2f * Time.unscaledDeltaTime * currentZoomSpeed, zoomSpeed * 5f);
 			}
 		}
@@ -198,8 +198,8 @@ public class SimulatedPlatform : MonoBehaviour
 		}
 		for (int i = 0; i < machinesInOrder.Length; i++)
 		{
-			// KeyCode 49 is Alpha1, so keys 1–7 select machines in machinesInOrder order.
-			if (Input.GetKeyUp((KeyCode)(49 + i)))
+			// Keys 1–7 select machines in machinesInOrder order.
+			if (Input.GetKeyUp(KeyCode.Alpha1 + i))
 			{
 				selectedMachine = i;
 				SelectNewPlatform();
@@ -223,10 +223,10 @@ public class SimulatedPlatform : MonoBehaviour
 		maxOrtho = 540f / Mathf.Max(1f, aspectRatio / 1.7777778f);
 		// The zoom-in limit grows on screens narrower than the platform's reference ratio. A
 		// minimest of 200 with a 16:9 reference on a 4:3 screen gives 200 × 1.333 ≈ 267.
-		minOrtho = (float)minimestOrthos[(int)selectedPlatform] * Mathf.Max(1f, referenceAspectRatios[(int)selectedPlatform] / aspectRatio);
+		minOrtho = minimestOrthos[(int)selectedPlatform] * Mathf.Max(1f, referenceAspectRatios[(int)selectedPlatform] / aspectRatio);
 		// The previous zoom is restored only for the same platform and screen height. Otherwise
 		// the default is half the screen height, clamped between minOrthos and maxOrtho.
-		if (lastPlayedPlatform == (int)selectedPlatform && lastScreenHeight == Screen.height && lastOrtho >= (float)minimestOrthos[(int)selectedPlatform])
+		if (lastPlayedPlatform == (int)selectedPlatform && lastScreenHeight == Screen.height && lastOrtho >= minimestOrthos[(int)selectedPlatform])
 		{
 			UpdateCameraOrthoSize(Mathf.Max(Mathf.Min(lastOrtho, maxOrtho), minimestOrthos[(int)selectedPlatform]));
 		}
@@ -242,49 +242,49 @@ public class SimulatedPlatform : MonoBehaviour
 	/// </summary>
 	protected void UpdateCameraOrthoSize(float newOrtho)
 	{
-		int num = (int)selectedPlatform;
+		int platformIndex = (int)selectedPlatform;
 		lastHeight = Screen.height;
 		newOrtho = Mathf.Min(newOrtho, maxOrtho);
-		platformCameras[num].orthographicSize = Mathf.Max(minOrtho, newOrtho);
+		platformCameras[platformIndex].orthographicSize = Mathf.Max(minOrtho, newOrtho);
 		lastScreenHeight = lastHeight;
-		lastOrtho = platformCameras[num].orthographicSize;
-		lastPlayedPlatform = num;
+		lastOrtho = platformCameras[platformIndex].orthographicSize;
+		lastPlayedPlatform = platformIndex;
 		PlatformSelection.SaveSettings(false);
 		if (selectedPlatform == VirtualPlatform.ColorNSBOS)
 		{
 			// ColorNSBOS moves the camera opposite to the other platforms, and minYPos acts as a
 			// ceiling here.
-			platformCameras[num].transform.localPosition = originalCameraPos - new Vector3(0f, platformCameras[num].orthographicSize - 540f, 0f);
-			Vector3 localPosition = platformCameras[num].transform.localPosition;
-			localPosition.y = Mathf.Min(localPosition.y, minYPos[num]);
-			platformCameras[num].transform.localPosition = localPosition;
+			platformCameras[platformIndex].transform.localPosition = originalCameraPos - new Vector3(0f, platformCameras[platformIndex].orthographicSize - 540f, 0f);
+			Vector3 localPosition = platformCameras[platformIndex].transform.localPosition;
+			localPosition.y = Mathf.Min(localPosition.y, minYPos[platformIndex]);
+			platformCameras[platformIndex].transform.localPosition = localPosition;
 		}
 		else if (selectedPlatform == VirtualPlatform.Emulator)
 		{
 			// X shift runs from 0 at ortho 540 to 4 at ortho 360 or below. At 450 it is 4 × 90 /
 			// 180 = 2.
-			float num2 = 4f * (540f - Mathf.Max(360f, platformCameras[num].orthographicSize)) / 180f;
-			platformCameras[num].transform.localPosition = originalCameraPos + new Vector3(num2, (platformCameras[num].orthographicSize - 540f) / 1.75f);
-			Vector3 localPosition2 = platformCameras[num].transform.localPosition;
+			float xShift = 4f * (540f - Mathf.Max(360f, platformCameras[platformIndex].orthographicSize)) / 180f;
+			platformCameras[platformIndex].transform.localPosition = originalCameraPos + new Vector3(xShift, (platformCameras[platformIndex].orthographicSize - 540f) / 1.75f);
+			Vector3 localPosition = platformCameras[platformIndex].transform.localPosition;
 			// The Y floor is minYPos − 60 at ortho 424 and reaches minYPos at ortho 324.
-			localPosition2.y = Mathf.Max(localPosition2.y, minYPos[num] - (1f - (424f - platformCameras[num].orthographicSize) / 100f) * 60f);
-			platformCameras[num].transform.localPosition = localPosition2;
+			localPosition.y = Mathf.Max(localPosition.y, minYPos[platformIndex] - (1f - (424f - platformCameras[platformIndex].orthographicSize) / 100f) * 60f);
+			platformCameras[platformIndex].transform.localPosition = localPosition;
 		}
 		else
 		{
 			if (selectedPlatform == VirtualPlatform.SomeToy)
 			{
 				// X shift runs from 0 at ortho 540 to 11 at ortho 360 or below. At 450 it is 5.5.
-				float num3 = 11f * (540f - Mathf.Max(360f, platformCameras[num].orthographicSize)) / 180f;
-				platformCameras[num].transform.localPosition = originalCameraPos + new Vector3(num3, platformCameras[num].orthographicSize - 540f);
+				float xShift = 11f * (540f - Mathf.Max(360f, platformCameras[platformIndex].orthographicSize)) / 180f;
+				platformCameras[platformIndex].transform.localPosition = originalCameraPos + new Vector3(xShift, platformCameras[platformIndex].orthographicSize - 540f);
 			}
 			else
 			{
-				platformCameras[num].transform.localPosition = originalCameraPos + new Vector3(0f, platformCameras[num].orthographicSize - 540f);
+				platformCameras[platformIndex].transform.localPosition = originalCameraPos + new Vector3(0f, platformCameras[platformIndex].orthographicSize - 540f);
 			}
-			Vector3 localPosition3 = platformCameras[num].transform.localPosition;
-			localPosition3.y = Mathf.Max(localPosition3.y, minYPos[num]);
-			platformCameras[num].transform.localPosition = localPosition3;
+			Vector3 localPosition = platformCameras[platformIndex].transform.localPosition;
+			localPosition.y = Mathf.Max(localPosition.y, minYPos[platformIndex]);
+			platformCameras[platformIndex].transform.localPosition = localPosition;
 		}
 	}
 }

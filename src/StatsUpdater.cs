@@ -123,84 +123,84 @@ public class StatsUpdater : MonoBehaviour
 
 	protected void UpdateStatsByGameMode(GameProgress.GameMode gameMode)
 	{
-		int num = (int)gameMode;
-		SetTimeText(currentTime, GameProgress.Instance.currentTime[num]);
-		SetTimeText(targetTimeLabel, targetTime[num]);
-		SetTimeText(bestTime, GameProgress.bestTime[num]);
+		int mode = (int)gameMode;
+		SetTimeText(currentTime, GameProgress.Instance.currentTime[mode]);
+		SetTimeText(targetTimeLabel, targetTime[mode]);
+		SetTimeText(bestTime, GameProgress.bestTime[mode]);
 		// Morpheus counts revives instead of deaths, against the same deaths targets.
 		if (gameMode != GameProgress.GameMode.Morpheus)
 		{
-			currentDeaths.text = GameProgress.Instance.currentDeaths[num].ToString();
-			targetDeathsLabel.text = targetDeaths[num].ToString();
-			bestDeaths.text = GameProgress.bestDeaths[num].ToString();
-			medalBestDeaths.SetActive(GameProgress.bestDeaths[num] <= targetDeaths[num]);
-			medalCurrentDeaths.SetActive(GameProgress.Instance.currentDeaths[num] <= targetDeaths[num]);
+			currentDeaths.text = GameProgress.Instance.currentDeaths[mode].ToString();
+			targetDeathsLabel.text = targetDeaths[mode].ToString();
+			bestDeaths.text = GameProgress.bestDeaths[mode].ToString();
+			medalBestDeaths.SetActive(GameProgress.bestDeaths[mode] <= targetDeaths[mode]);
+			medalCurrentDeaths.SetActive(GameProgress.Instance.currentDeaths[mode] <= targetDeaths[mode]);
 		}
 		else
 		{
-			currentDeaths.text = GameProgress.Instance.currentRevives[num].ToString();
-			targetDeathsLabel.text = targetDeaths[num].ToString();
-			bestDeaths.text = GameProgress.bestRevives[num].ToString();
-			medalBestDeaths.SetActive(GameProgress.bestRevives[num] <= targetDeaths[num]);
-			medalCurrentDeaths.SetActive(GameProgress.Instance.currentRevives[num] <= targetDeaths[num]);
+			currentDeaths.text = GameProgress.Instance.currentRevives[mode].ToString();
+			targetDeathsLabel.text = targetDeaths[mode].ToString();
+			bestDeaths.text = GameProgress.bestRevives[mode].ToString();
+			medalBestDeaths.SetActive(GameProgress.bestRevives[mode] <= targetDeaths[mode]);
+			medalCurrentDeaths.SetActive(GameProgress.Instance.currentRevives[mode] <= targetDeaths[mode]);
 		}
 		currentCoins.text = GameProgress.Instance.GetCoinsForGameMode(gameMode).ToString();
-		targetCoinsLabel.text = targetCoins[num].ToString();
-		bestCoins.text = GameProgress.bestCoins[num].ToString();
-		currentScrolls.text = GameProgress.Instance.currentScrolls[num].ToString();
-		targetScrollsLabel.text = targetScrolls[num].ToString();
-		bestScrolls.text = GameProgress.bestScrolls[num].ToString();
-		currentRooms.text = GameProgress.Instance.currentRooms[num].ToString();
-		targetRoomsLabel.text = targetRooms[num].ToString();
-		bestRooms.text = GameProgress.bestRooms[num].ToString();
-		// The shots row is reused per mode: shots for mode 0, orb sockets for Neo and max lives
-		// for Morpheus. The enemies row is written only for mode 0 and is otherwise left as it
+		targetCoinsLabel.text = targetCoins[mode].ToString();
+		bestCoins.text = GameProgress.bestCoins[mode].ToString();
+		currentScrolls.text = GameProgress.Instance.currentScrolls[mode].ToString();
+		targetScrollsLabel.text = targetScrolls[mode].ToString();
+		bestScrolls.text = GameProgress.bestScrolls[mode].ToString();
+		currentRooms.text = GameProgress.Instance.currentRooms[mode].ToString();
+		targetRoomsLabel.text = targetRooms[mode].ToString();
+		bestRooms.text = GameProgress.bestRooms[mode].ToString();
+		// The shots row is reused per mode: shots for Original, orb sockets for Neo and max lives
+		// for Morpheus. The enemies row is written only for Original and is otherwise left as it
 		// was.
-		if (num == 0)
+		if (gameMode == GameProgress.GameMode.Original)
 		{
-			currentShots.text = GameProgress.Instance.currentShots[num].ToString();
-			targetShotsLabel.text = targetShots[num].ToString();
-			bestShots.text = GameProgress.bestShots[num].ToString();
-			currentEnemies.text = GameProgress.Instance.enemiesKilled[num].ToString();
-			targetEnemiesLabel.text = targetEnemies[num].ToString();
-			bestEnemies.text = GameProgress.bestEnemies[num].ToString();
-			medalBestShots.SetActive(GameProgress.bestShots[num] <= targetShots[num]);
-			medalBestEnemies.SetActive(GameProgress.bestEnemies[num] <= targetEnemies[num]);
-			medalCurrentShots.SetActive(GameProgress.Instance.currentShots[num] <= targetShots[num]);
-			medalCurrentEnemies.SetActive(GameProgress.Instance.enemiesKilled[num] <= targetEnemies[num]);
+			currentShots.text = GameProgress.Instance.currentShots[mode].ToString();
+			targetShotsLabel.text = targetShots[mode].ToString();
+			bestShots.text = GameProgress.bestShots[mode].ToString();
+			currentEnemies.text = GameProgress.Instance.enemiesKilled[mode].ToString();
+			targetEnemiesLabel.text = targetEnemies[mode].ToString();
+			bestEnemies.text = GameProgress.bestEnemies[mode].ToString();
+			medalBestShots.SetActive(GameProgress.bestShots[mode] <= targetShots[mode]);
+			medalBestEnemies.SetActive(GameProgress.bestEnemies[mode] <= targetEnemies[mode]);
+			medalCurrentShots.SetActive(GameProgress.Instance.currentShots[mode] <= targetShots[mode]);
+			medalCurrentEnemies.SetActive(GameProgress.Instance.enemiesKilled[mode] <= targetEnemies[mode]);
 		}
 		else if (gameMode == GameProgress.GameMode.Neo)
 		{
 			currentShots.text = GameProgress.Instance.orbSocketsCollected.ToString();
-			targetShotsLabel.text = targetOrbs[num].ToString();
-			bestShots.text = GameProgress.bestOrbs[num].ToString();
+			targetShotsLabel.text = targetOrbs[mode].ToString();
+			bestShots.text = GameProgress.bestOrbs[mode].ToString();
 			// Orbs and max lives are "at least" targets, unlike shots.
-			medalBestShots.SetActive(GameProgress.bestOrbs[num] >= targetOrbs[num]);
-			medalCurrentShots.SetActive(GameProgress.Instance.orbSocketsCollected >= targetOrbs[num]);
+			medalBestShots.SetActive(GameProgress.bestOrbs[mode] >= targetOrbs[mode]);
+			medalCurrentShots.SetActive(GameProgress.Instance.orbSocketsCollected >= targetOrbs[mode]);
 		}
 		else if (gameMode == GameProgress.GameMode.Morpheus)
 		{
 			// Floored, so fractional max lives do not count toward the target.
 			currentShots.text = Mathf.FloorToInt(GameProgress.Instance.player.MaxLives).ToString();
-			targetShotsLabel.text = targetMaxLives[num].ToString();
-			bestShots.text = GameProgress.bestMaxLives[num].ToString();
-			medalBestShots.SetActive(GameProgress.bestMaxLives[num] >= targetMaxLives[num]);
-			medalCurrentShots.SetActive(Mathf.FloorToInt(GameProgress.Instance.player.MaxLives) >= targetMaxLives[num]);
+			targetShotsLabel.text = targetMaxLives[mode].ToString();
+			bestShots.text = GameProgress.bestMaxLives[mode].ToString();
+			medalBestShots.SetActive(GameProgress.bestMaxLives[mode] >= targetMaxLives[mode]);
+			medalCurrentShots.SetActive(Mathf.FloorToInt(GameProgress.Instance.player.MaxLives) >= targetMaxLives[mode]);
 		}
 		// Time and deaths are "at most" targets. Coins, scrolls and rooms are "at least" targets.
-		medalBestTime.SetActive(GameProgress.bestTime[num] <= targetTime[num]);
-		medalBestCoins.SetActive(GameProgress.bestCoins[num] >= targetCoins[num]);
-		medalBestScrolls.SetActive(GameProgress.bestScrolls[num] >= targetScrolls[num]);
-		medalBestRooms.SetActive(GameProgress.bestRooms[num] >= targetRooms[num]);
-		medalCurrentTime.SetActive(GameProgress.Instance.currentTime[num] <= targetTime[num]);
-		medalCurrentCoins.SetActive(GameProgress.Instance.GetCoinsForGameMode(gameMode) >= targetCoins[num]);
-		medalCurrentScrolls.SetActive(GameProgress.Instance.currentScrolls[num] >= targetScrolls[num]);
-		medalCurrentRooms.SetActive(GameProgress.Instance.currentRooms[num] >= targetRooms[num]);
+		medalBestTime.SetActive(GameProgress.bestTime[mode] <= targetTime[mode]);
+		medalBestCoins.SetActive(GameProgress.bestCoins[mode] >= targetCoins[mode]);
+		medalBestScrolls.SetActive(GameProgress.bestScrolls[mode] >= targetScrolls[mode]);
+		medalBestRooms.SetActive(GameProgress.bestRooms[mode] >= targetRooms[mode]);
+		medalCurrentTime.SetActive(GameProgress.Instance.currentTime[mode] <= targetTime[mode]);
+		medalCurrentCoins.SetActive(GameProgress.Instance.GetCoinsForGameMode(gameMode) >= targetCoins[mode]);
+		medalCurrentScrolls.SetActive(GameProgress.Instance.currentScrolls[mode] >= targetScrolls[mode]);
+		medalCurrentRooms.SetActive(GameProgress.Instance.currentRooms[mode] >= targetRooms[mode]);
 		// The achievement checks read medal activeSelf back, so they must run after all the
 		// SetActive calls above. Only best-run medals count.
 		if (creditsStats)
 		{
-			if (num == 0)
+			if (gameMode == GameProgress.GameMode.Original)
 			{
 				UnlockAchievementsOriginal();
 			}
@@ -277,10 +277,10 @@ public class StatsUpdater : MonoBehaviour
 	/// </summary>
 	protected void SetTimeText(Text field, float timeValue)
 	{
-		int num = Mathf.FloorToInt(timeValue);
-		int num2 = num / 60;
-		field.text = ((num2 <= 9) ? "0" : string.Empty) + num2 + "'";
-		num2 = num % 60;
-		field.text = field.text + ((num2 <= 9) ? "0" : string.Empty) + num2 + "''";
+		int totalSeconds = Mathf.FloorToInt(timeValue);
+		int minutes = totalSeconds / 60;
+		field.text = (minutes <= 9 ? "0" : string.Empty) + minutes + "'";
+		int seconds = totalSeconds % 60;
+		field.text += (seconds <= 9 ? "0" : string.Empty) + seconds + "''";
 	}
 }

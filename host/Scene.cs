@@ -50,7 +50,7 @@ public static partial class GameScene
 		BuildExtras();
 	}
 
-	// The parts of the scene each job adds; a part not written yet builds nothing.
+	// The parts of the scene, each built in its own file.
 	static partial void BuildEnemies();
 	static partial void BuildCollectibles();
 	static partial void BuildDevices();

@@ -90,40 +90,40 @@ public class AchievementIcon : MonoBehaviour
         switch(achievementId)
         {
             case AchievementID.HighFive: // 5 coins
-                return Mathf.Clamp(GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Original), 0, 5) / (float)(5);
+                return Mathf.Clamp(GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Original), 0, 5) / 5f;
             case AchievementID.Got99: // 99 coins
-                return Mathf.Clamp(GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Original), 0, 99) / (float)(99);
+                return Mathf.Clamp(GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Original), 0, 99) / 99f;
             case AchievementID.Hoarder: // 100% coins
-                return GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Original) / (float)(120);
+                return GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Original) / 120f;
             case AchievementID.ChestMaster: // 8 chests
-                return GameProgress.Instance.Gems / (float)(8);
+                return GameProgress.Instance.Gems / 8f;
             case AchievementID.Check:
-                return GameProgress.Instance.currentRooms[0] / (float)(55);
+                return GameProgress.Instance.currentRooms[(int)GameProgress.GameMode.Original] / 55f;
             case AchievementID.ColdHeart: // 50 kills
-                return Mathf.Clamp(GameProgress.Instance.enemiesKilled[0], 0, 50) / (float)(50);
+                return Mathf.Clamp(GameProgress.Instance.enemiesKilled[(int)GameProgress.GameMode.Original], 0, 50) / 50f;
             case AchievementID.Medals: // all medals
-                return GetOriginalMedals() / (float)(7);
+                return GetOriginalMedals() / 7f;
             case AchievementID.NeoHoarder: // 100% coins
-                return GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Neo) / (float)(105);
+                return GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Neo) / 105f;
             case AchievementID.Socketeer: // 12 orbs
-                return GameProgress.Instance.orbSocketsCollected / (float)(12);
+                return GameProgress.Instance.orbSocketsCollected / 12f;
             case AchievementID.NeoCompletionist:
-                return GameProgress.Instance.currentRooms[1] / (float)(20);
+                return GameProgress.Instance.currentRooms[(int)GameProgress.GameMode.Neo] / 20f;
             case AchievementID.NeoMedals: // all medals
-                return GetNeoMedals() / (float)(6);
+                return GetNeoMedals() / 6f;
             case AchievementID.MorpheusHoarder: // 100% coins
-                return GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Morpheus) / (float)(115);
+                return GameProgress.Instance.GetCoinsForGameMode(GameProgress.GameMode.Morpheus) / 115f;
             case AchievementID.ItsMagic: // 50 teleports
-                return GameProgress.Instance.currentTeleports[2] / (float)(50);
+                return GameProgress.Instance.currentTeleports[(int)GameProgress.GameMode.Morpheus] / 50f;
             case AchievementID.GateCrasher: //100% teleports
                 // Division by a zero door total gives NaN or infinity here.
-                return GameProgress.Instance.CountOpenedDoors() / (float)(GameProgress.Instance.TotalDoors());
+                return GameProgress.Instance.CountOpenedDoors() / (float)GameProgress.Instance.TotalDoors();
             case AchievementID.DontRestInPeace: // 50 ghosts
-                return GameProgress.Instance.ghostsTriggered / (float)(50);
+                return GameProgress.Instance.ghostsTriggered / 50f;
             case AchievementID.MorpheusCheck:
-                return GameProgress.Instance.currentRooms[2] / (float)(27);
+                return GameProgress.Instance.currentRooms[(int)GameProgress.GameMode.Morpheus] / 27f;
             case AchievementID.MorpheusMedals: // all medals
-                return GetMorpheusMedals() / (float)(6);
+                return GetMorpheusMedals() / 6f;
             case AchievementID.MasterFinish: // all finish achievements
                 int finishCount = 0;
                 if(JalroVio.AchievementsManager.Instance.IsAchievementUnlocked(AchievementID.FreshAir))
@@ -142,7 +142,7 @@ public class AchievementIcon : MonoBehaviour
                 return finishCount / 3f;
             case AchievementID.MasterMedals: // all medals across the game
                 // 19 is the total of the 7, 6 and 6 medals counted by the helpers.
-                return (GetOriginalMedals() + GetNeoMedals() + GetMorpheusMedals()) / (float)(19);
+                return (GetOriginalMedals() + GetNeoMedals() + GetMorpheusMedals()) / 19f;
             default:
                 return 0f;
         }
@@ -153,31 +153,31 @@ public class AchievementIcon : MonoBehaviour
     protected int GetOriginalMedals()
     {
         int count = 0;
-        if(GameProgress.bestDeaths[0] <= StatsUpdater.targetDeaths[0])
+        if(GameProgress.bestDeaths[(int)GameProgress.GameMode.Original] <= StatsUpdater.targetDeaths[(int)GameProgress.GameMode.Original])
         {
             count += 1;
         }
-        if(GameProgress.bestShots[0] <= StatsUpdater.targetShots[0])
+        if(GameProgress.bestShots[(int)GameProgress.GameMode.Original] <= StatsUpdater.targetShots[(int)GameProgress.GameMode.Original])
         {
             count += 1;
         }
-        if(GameProgress.bestEnemies[0] <= StatsUpdater.targetEnemies[0])
+        if(GameProgress.bestEnemies[(int)GameProgress.GameMode.Original] <= StatsUpdater.targetEnemies[(int)GameProgress.GameMode.Original])
         {
             count += 1;
         }
-        if(GameProgress.bestTime[0] <= StatsUpdater.targetTime[0])
+        if(GameProgress.bestTime[(int)GameProgress.GameMode.Original] <= StatsUpdater.targetTime[(int)GameProgress.GameMode.Original])
         {
             count += 1;
         }
-        if(GameProgress.bestCoins[0] >= StatsUpdater.targetCoins[0])
+        if(GameProgress.bestCoins[(int)GameProgress.GameMode.Original] >= StatsUpdater.targetCoins[(int)GameProgress.GameMode.Original])
         {
             count += 1;
         }
-        if(GameProgress.bestScrolls[0] >= StatsUpdater.targetScrolls[0])
+        if(GameProgress.bestScrolls[(int)GameProgress.GameMode.Original] >= StatsUpdater.targetScrolls[(int)GameProgress.GameMode.Original])
         {
             count += 1;
         }
-        if(GameProgress.bestRooms[0] >= StatsUpdater.targetRooms[0])
+        if(GameProgress.bestRooms[(int)GameProgress.GameMode.Original] >= StatsUpdater.targetRooms[(int)GameProgress.GameMode.Original])
         {
             count += 1;
         }
@@ -187,27 +187,27 @@ public class AchievementIcon : MonoBehaviour
     protected int GetNeoMedals()
     {
         int count = 0;
-        if(GameProgress.bestDeaths[1] <= StatsUpdater.targetDeaths[1])
+        if(GameProgress.bestDeaths[(int)GameProgress.GameMode.Neo] <= StatsUpdater.targetDeaths[(int)GameProgress.GameMode.Neo])
         {
             count += 1;
         }
-        if(GameProgress.bestOrbs[1] >= StatsUpdater.targetOrbs[1])
+        if(GameProgress.bestOrbs[(int)GameProgress.GameMode.Neo] >= StatsUpdater.targetOrbs[(int)GameProgress.GameMode.Neo])
         {
             count += 1;
         }
-        if(GameProgress.bestTime[1] <= StatsUpdater.targetTime[1])
+        if(GameProgress.bestTime[(int)GameProgress.GameMode.Neo] <= StatsUpdater.targetTime[(int)GameProgress.GameMode.Neo])
         {
             count += 1;
         }
-        if(GameProgress.bestCoins[1] >= StatsUpdater.targetCoins[1])
+        if(GameProgress.bestCoins[(int)GameProgress.GameMode.Neo] >= StatsUpdater.targetCoins[(int)GameProgress.GameMode.Neo])
         {
             count += 1;
         }
-        if(GameProgress.bestScrolls[1] >= StatsUpdater.targetScrolls[1])
+        if(GameProgress.bestScrolls[(int)GameProgress.GameMode.Neo] >= StatsUpdater.targetScrolls[(int)GameProgress.GameMode.Neo])
         {
             count += 1;
         }
-        if(GameProgress.bestRooms[1] >= StatsUpdater.targetRooms[1])
+        if(GameProgress.bestRooms[(int)GameProgress.GameMode.Neo] >= StatsUpdater.targetRooms[(int)GameProgress.GameMode.Neo])
         {
             count += 1;
         }
@@ -218,27 +218,27 @@ public class AchievementIcon : MonoBehaviour
     {
         int count = 0;
         // Revives are compared against the death target for this mode.
-        if(GameProgress.bestRevives[2] <= StatsUpdater.targetDeaths[2])
+        if(GameProgress.bestRevives[(int)GameProgress.GameMode.Morpheus] <= StatsUpdater.targetDeaths[(int)GameProgress.GameMode.Morpheus])
         {
             count += 1;
         }
-        if(GameProgress.bestMaxLives[2] >= StatsUpdater.targetMaxLives[2])
+        if(GameProgress.bestMaxLives[(int)GameProgress.GameMode.Morpheus] >= StatsUpdater.targetMaxLives[(int)GameProgress.GameMode.Morpheus])
         {
             count += 1;
         }
-        if(GameProgress.bestTime[2] <= StatsUpdater.targetTime[2])
+        if(GameProgress.bestTime[(int)GameProgress.GameMode.Morpheus] <= StatsUpdater.targetTime[(int)GameProgress.GameMode.Morpheus])
         {
             count += 1;
         }
-        if(GameProgress.bestCoins[2] >= StatsUpdater.targetCoins[2])
+        if(GameProgress.bestCoins[(int)GameProgress.GameMode.Morpheus] >= StatsUpdater.targetCoins[(int)GameProgress.GameMode.Morpheus])
         {
             count += 1;
         }
-        if(GameProgress.bestScrolls[2] >= StatsUpdater.targetScrolls[2])
+        if(GameProgress.bestScrolls[(int)GameProgress.GameMode.Morpheus] >= StatsUpdater.targetScrolls[(int)GameProgress.GameMode.Morpheus])
         {
             count += 1;
         }
-        if(GameProgress.bestRooms[2] >= StatsUpdater.targetRooms[2])
+        if(GameProgress.bestRooms[(int)GameProgress.GameMode.Morpheus] >= StatsUpdater.targetRooms[(int)GameProgress.GameMode.Morpheus])
         {
             count += 1;
         }

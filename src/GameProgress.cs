@@ -66,7 +66,7 @@ public class GameProgress : MonoBehaviour
     [System.NonSerialized]
     public int[] enemiesKilled = new int[3];
     [System.NonSerialized]
-    public bool[][] gameModifiersActive = new bool[][] { new bool[5], new bool[5], new bool[] { true, true, false, false, false }};
+    public bool[][] gameModifiersActive = new bool[][] { new bool[(int)GameModifier.ModifierType.Count], new bool[(int)GameModifier.ModifierType.Count], new bool[] { true, true, false, false, false }};
 
     protected int bulletsOriginal = 2;
     protected int bulletsNeo = 2;
@@ -1005,7 +1005,7 @@ public class GameProgress : MonoBehaviour
             guardian.Save(writer);
         }
 
-        writer.Write(enemiesKilled[0]);
+        writer.Write(enemiesKilled[(int)GameMode.Original]);
 
         // Achievement ids 0 to 14 come first, then ids 15 to 39; the counts written here are what
         // the loader loops over.
@@ -1021,9 +1021,9 @@ public class GameProgress : MonoBehaviour
             writer.Write(JalroVio.AchievementsManager.Instance.IsAchievementUnlocked((JalroVio.AchievementsManager.AchievementID)i));
         }
 
-        writer.Write(currentTime[0]);
-        writer.Write(currentDeaths[0]);
-        writer.Write(currentShots[0]);
+        writer.Write(currentTime[(int)GameMode.Original]);
+        writer.Write(currentDeaths[(int)GameMode.Original]);
+        writer.Write(currentShots[(int)GameMode.Original]);
 
         writer.Write(sockets.Count);
         foreach (Socket socket in sockets)
@@ -1039,21 +1039,21 @@ public class GameProgress : MonoBehaviour
 
         writer.Write(respawnPointNeo.x);
         writer.Write(respawnPointNeo.y);
-        writer.Write(currentTime[1]);
-        writer.Write(currentDeaths[1]);
-        writer.Write(currentShots[1]);
-        writer.Write(enemiesKilled[1]);
-        writer.Write(currentJumps[1]);
+        writer.Write(currentTime[(int)GameMode.Neo]);
+        writer.Write(currentDeaths[(int)GameMode.Neo]);
+        writer.Write(currentShots[(int)GameMode.Neo]);
+        writer.Write(enemiesKilled[(int)GameMode.Neo]);
+        writer.Write(currentJumps[(int)GameMode.Neo]);
         writer.Write(bulletsNeo);
 
         writer.Write(respawnPointMorpheus.x);
         writer.Write(respawnPointMorpheus.y);
-        writer.Write(currentTime[2]);
-        writer.Write(currentDeaths[2]);
-        writer.Write(currentShots[2]);
-        writer.Write(enemiesKilled[2]);
-        writer.Write(currentLives[2]);
-        writer.Write(currentTeleports[2]);
+        writer.Write(currentTime[(int)GameMode.Morpheus]);
+        writer.Write(currentDeaths[(int)GameMode.Morpheus]);
+        writer.Write(currentShots[(int)GameMode.Morpheus]);
+        writer.Write(enemiesKilled[(int)GameMode.Morpheus]);
+        writer.Write(currentLives[(int)GameMode.Morpheus]);
+        writer.Write(currentTeleports[(int)GameMode.Morpheus]);
         writer.Write(bulletsMorpheus);
 
         //Save new items collected
@@ -1081,14 +1081,14 @@ public class GameProgress : MonoBehaviour
 
         //New hard mode save data
 
-        writer.Write(currentRevives[2]);
+        writer.Write(currentRevives[(int)GameMode.Morpheus]);
         writer.Write(ghostsTriggered);
 
         //Game modifiers
 
         for (int i = 0; i < 3; i++)
         {
-            for (int k = 0; k < 5; k++)
+            for (int k = 0; k < (int)GameModifier.ModifierType.Count; k++)
             { 
                 writer.Write(gameModifiersActive[i][k]);
             }
@@ -1311,7 +1311,7 @@ public class GameProgress : MonoBehaviour
 
         // When noLoadOnReset names a mode, that mode's values are still read and thrown away so
         // the stream stays aligned for the sections that follow.
-        if (noLoadOnReset != 0)
+        if (noLoadOnReset != (int)GameMode.Original)
         {
             bulletsOriginal = reader.ReadInt32();
             respawnPoint.x = reader.ReadSingle();
@@ -1391,9 +1391,9 @@ public class GameProgress : MonoBehaviour
             return;
         }
 
-        if (noLoadOnReset != 0)
+        if (noLoadOnReset != (int)GameMode.Original)
         {
-            enemiesKilled[0] = reader.ReadInt32();
+            enemiesKilled[(int)GameMode.Original] = reader.ReadInt32();
         }
         else
         {
@@ -1415,7 +1415,7 @@ public class GameProgress : MonoBehaviour
         {
             if (reader.ReadBoolean() || CustomPlayerPrefs.GetInt("Achievement" + i, 0) == 1)
             {
-                if (i < 40)
+                if (i < (int)JalroVio.AchievementsManager.AchievementID.Count)
                 {
                     JalroVio.AchievementsManager.Instance.UnlockAchievement((JalroVio.AchievementsManager.AchievementID)i, false);
                 }
@@ -1426,11 +1426,11 @@ public class GameProgress : MonoBehaviour
         // 9000 seconds, 100 deaths and 500 shots take their place unless Original is being reset.
         if (file.Position == file.Length)
         {
-            if (noLoadOnReset != 0)
+            if (noLoadOnReset != (int)GameMode.Original)
             {
-                currentTime[0] = 9000f;
-                currentDeaths[0] = 100;
-                currentShots[0] = 500;
+                currentTime[(int)GameMode.Original] = 9000f;
+                currentDeaths[(int)GameMode.Original] = 100;
+                currentShots[(int)GameMode.Original] = 500;
             }
             CloseSaveFile(file, reader);
             return;
@@ -1444,7 +1444,7 @@ public class GameProgress : MonoBehaviour
         {
             if (reader.ReadBoolean() || CustomPlayerPrefs.GetInt("Achievement" + i, 0) == 1)
             {
-                if (i < 40)
+                if (i < (int)JalroVio.AchievementsManager.AchievementID.Count)
                 {
                     JalroVio.AchievementsManager.Instance.UnlockAchievement((JalroVio.AchievementsManager.AchievementID)i, false);
                 }
@@ -1453,32 +1453,32 @@ public class GameProgress : MonoBehaviour
 
         if (file.Position == file.Length)
         {
-            if (noLoadOnReset != 0)
+            if (noLoadOnReset != (int)GameMode.Original)
             {
-                currentTime[0] = 9000f;
-                currentDeaths[0] = 100;
-                currentShots[0] = 500;
+                currentTime[(int)GameMode.Original] = 9000f;
+                currentDeaths[(int)GameMode.Original] = 100;
+                currentShots[(int)GameMode.Original] = 500;
             }
             CloseSaveFile(file, reader);
             return;
         }
 
-        if (noLoadOnReset != 0)
+        if (noLoadOnReset != (int)GameMode.Original)
         {
-            currentTime[0] = reader.ReadSingle();
+            currentTime[(int)GameMode.Original] = reader.ReadSingle();
             // A run time under one second alongside collected coins is treated as corrupt data; it
             // falls back to the same values and stops loading.
-            if (currentTime[0] < 1 && coinsCollected > 0)
+            if (currentTime[(int)GameMode.Original] < 1 && coinsCollected > 0)
             {
                 //Catch bad data
-                currentTime[0] = 9000f;
-                currentDeaths[0] = 100;
-                currentShots[0] = 500;
+                currentTime[(int)GameMode.Original] = 9000f;
+                currentDeaths[(int)GameMode.Original] = 100;
+                currentShots[(int)GameMode.Original] = 500;
                 CloseSaveFile(file, reader);
                 return;
             }
-            currentDeaths[0] = reader.ReadInt32();
-            currentShots[0] = reader.ReadInt32();
+            currentDeaths[(int)GameMode.Original] = reader.ReadInt32();
+            currentShots[(int)GameMode.Original] = reader.ReadInt32();
         }
         else
         {
@@ -1546,7 +1546,7 @@ public class GameProgress : MonoBehaviour
             }
         }
 
-        if (noLoadOnReset != 1)
+        if (noLoadOnReset != (int)GameMode.Neo)
         {
             respawnPointNeo.x = reader.ReadSingle();
             respawnPointNeo.y = reader.ReadSingle();
@@ -1563,13 +1563,13 @@ public class GameProgress : MonoBehaviour
             return;
         }
 
-        if (noLoadOnReset != 1)
+        if (noLoadOnReset != (int)GameMode.Neo)
         {
-            currentTime[1] = reader.ReadSingle();
-            currentDeaths[1] = reader.ReadInt32();
-            currentShots[1] = reader.ReadInt32();
-            enemiesKilled[1] = reader.ReadInt32();
-            currentJumps[1] = reader.ReadInt32();
+            currentTime[(int)GameMode.Neo] = reader.ReadSingle();
+            currentDeaths[(int)GameMode.Neo] = reader.ReadInt32();
+            currentShots[(int)GameMode.Neo] = reader.ReadInt32();
+            enemiesKilled[(int)GameMode.Neo] = reader.ReadInt32();
+            currentJumps[(int)GameMode.Neo] = reader.ReadInt32();
             bulletsNeo = reader.ReadInt32();
         }
         else
@@ -1588,7 +1588,7 @@ public class GameProgress : MonoBehaviour
             return;
         }
 
-        if (noLoadOnReset != 2)
+        if (noLoadOnReset != (int)GameMode.Morpheus)
         {
             float x = reader.ReadSingle();
             float y = reader.ReadSingle();
@@ -1615,16 +1615,16 @@ public class GameProgress : MonoBehaviour
             return;
         }
 
-        if (noLoadOnReset != 2)
+        if (noLoadOnReset != (int)GameMode.Morpheus)
         {
-            currentTime[2] = reader.ReadSingle();
-            currentDeaths[2] = reader.ReadInt32();
-            currentShots[2] = reader.ReadInt32();
-            enemiesKilled[2] = reader.ReadInt32();
-            // This slot holds currentLives[2] as written, and it is skipped here; per-mode lives
+            currentTime[(int)GameMode.Morpheus] = reader.ReadSingle();
+            currentDeaths[(int)GameMode.Morpheus] = reader.ReadInt32();
+            currentShots[(int)GameMode.Morpheus] = reader.ReadInt32();
+            enemiesKilled[(int)GameMode.Morpheus] = reader.ReadInt32();
+            // This slot holds Morpheus currentLives as written, and it is skipped here; per-mode lives
             // come from the trailing block.
             reader.ReadInt32();
-            currentTeleports[2] = reader.ReadInt32();
+            currentTeleports[(int)GameMode.Morpheus] = reader.ReadInt32();
             bulletsMorpheus = reader.ReadInt32();
         }
         else
@@ -1700,7 +1700,7 @@ public class GameProgress : MonoBehaviour
 
         // Both branches only skip the saved player lives and max lives; lives are restored per
         // mode from the trailing block further down.
-        if (noLoadOnReset != 2)
+        if (noLoadOnReset != (int)GameMode.Morpheus)
         {
             reader.ReadInt32();
             reader.ReadSingle();
@@ -1752,9 +1752,9 @@ public class GameProgress : MonoBehaviour
             return;
         }
 
-        if (noLoadOnReset != 2)
+        if (noLoadOnReset != (int)GameMode.Morpheus)
         {
-            currentRevives[2] = reader.ReadInt32();
+            currentRevives[(int)GameMode.Morpheus] = reader.ReadInt32();
             ghostsTriggered = reader.ReadInt32();
         }
         else
@@ -1771,7 +1771,7 @@ public class GameProgress : MonoBehaviour
 
         for (int mode = 0; mode < 3; mode++)
         {
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < (int)GameModifier.ModifierType.Count; i++)
             {
                 if (noLoadOnReset != mode)
                 {

@@ -796,10 +796,10 @@ public class PlatformSelection : MonoBehaviour
                     gameModifierButtons[i].SetNormalState();
                 }
 
-                // Modifier 4 is shown only once it is unlocked, and the icon row shifts 22 units
+                // RhinoArmor is shown only once it is unlocked, and the icon row shifts 22 units
                 // left to make room for it.
-                int totalModifiers = gameModifiers[4].isUnlocked ? 5 : 4;
-                gameModifiers[4].gameObject.SetActive(totalModifiers == 5);
+                int totalModifiers = gameModifiers[(int)GameModifier.ModifierType.RhinoArmor].isUnlocked ? 5 : 4;
+                gameModifiers[(int)GameModifier.ModifierType.RhinoArmor].gameObject.SetActive(totalModifiers == 5);
                 modifierIconsContainer.localPosition = new Vector3(12 - (totalModifiers - 4) * 22f, modifierIconsContainer.localPosition.y, modifierIconsContainer.localPosition.z);
                 arrowRightTowardsRhino.SetActive(totalModifiers == 5);
 
@@ -951,20 +951,18 @@ public class PlatformSelection : MonoBehaviour
         GUIManager.guiShown = false;
         GameProgress.Instance.UpdateCoinsCounter();
         GameProgress.Instance.UpdateBulletsCounter();
-        // Modifier slots map as follows: 0 is limited lives, 1 is campfires, 2 is double jump, 3
-        // is infinite ammo, and 4 is invincibility.
-        GameProgress.Instance.limitedLivesActive = GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][0];
-        GameProgress.Instance.campfiresActive = GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][1];
+        GameProgress.Instance.limitedLivesActive = GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][(int)GameModifier.ModifierType.LimitedLives];
+        GameProgress.Instance.campfiresActive = GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][(int)GameModifier.ModifierType.Campfires];
         GameProgress.Instance.player.livesUIBackgroundGame.transform.parent.gameObject.SetActive(GameProgress.Instance.limitedLivesActive || GameProgress.Instance.campfiresActive);
         GameProgress.Instance.player.livesUIBackgroundGame.gameObject.SetActive(GameProgress.Instance.limitedLivesActive);
         GameProgress.Instance.player.livesUIBackgroundGUI.gameObject.SetActive(GameProgress.Instance.limitedLivesActive);
-        GameProgress.Instance.player.playerControl.DoubleJumpEnabled = GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][2];
-        GameProgress.Instance.player.playerControl.infiniteAmmo = GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][3];
-        GameProgress.Instance.player.invincible = GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][4];
+        GameProgress.Instance.player.playerControl.DoubleJumpEnabled = GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][(int)GameModifier.ModifierType.DoubleJump];
+        GameProgress.Instance.player.playerControl.infiniteAmmo = GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][(int)GameModifier.ModifierType.InfiniteAmmo];
+        GameProgress.Instance.player.invincible = GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][(int)GameModifier.ModifierType.RhinoArmor];
 
-        // Any active modifier unlocks GameChanger, except that in Morpheus mode modifiers 0 and 1
-        // do not count.
-        for (int i = 0; i < 5; ++i)
+        // Any active modifier unlocks GameChanger, except that in Morpheus mode LimitedLives and
+        // Campfires do not count.
+        for (int i = 0; i < (int)GameModifier.ModifierType.Count; ++i)
         {
             if (GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][i])
             {
@@ -972,8 +970,8 @@ public class PlatformSelection : MonoBehaviour
                 {
                     switch (i)
                     {
-                        case 0:
-                        case 1:
+                        case (int)GameModifier.ModifierType.LimitedLives:
+                        case (int)GameModifier.ModifierType.Campfires:
                             continue;
                     }
                 }
@@ -983,12 +981,12 @@ public class PlatformSelection : MonoBehaviour
             }
         }
 
-        if (GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][2] && GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][3])
+        if (GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][(int)GameModifier.ModifierType.DoubleJump] && GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][(int)GameModifier.ModifierType.InfiniteAmmo])
         {
             AchievementsManager.Instance.UnlockAchievement(AchievementsManager.AchievementID.EasyMode);
         }
 
-        if (GameProgress.Instance.gameMode != GameProgress.GameMode.Morpheus && GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][0] && GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][1])
+        if (GameProgress.Instance.gameMode != GameProgress.GameMode.Morpheus && GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][(int)GameModifier.ModifierType.LimitedLives] && GameProgress.Instance.gameModifiersActive[(int)GameProgress.Instance.gameMode][(int)GameModifier.ModifierType.Campfires])
         {
             AchievementsManager.Instance.UnlockAchievement(AchievementsManager.AchievementID.NewWayToPlay);
         }
@@ -1248,48 +1246,47 @@ public class PlatformSelection : MonoBehaviour
         writer.Write(CustomPlayerPrefs.GetInt("MusicVol", 4));
         writer.Write(CustomPlayerPrefs.GetInt("SelectedPlatform", 0));
         writer.Write(CustomPlayerPrefs.GetInt("RandomizeSeed", GameProgress.randomizeSeedOriginal));
-        writer.Write(GameProgress.bestTime[0]);
-        writer.Write(GameProgress.bestDeaths[0]);
-        writer.Write(GameProgress.bestCoins[0]);
-        writer.Write(GameProgress.bestScrolls[0]);
-        writer.Write(GameProgress.bestRooms[0]);
-        writer.Write(GameProgress.bestShots[0]);
-        writer.Write(GameProgress.bestEnemies[0]);
+        writer.Write(GameProgress.bestTime[(int)GameProgress.GameMode.Original]);
+        writer.Write(GameProgress.bestDeaths[(int)GameProgress.GameMode.Original]);
+        writer.Write(GameProgress.bestCoins[(int)GameProgress.GameMode.Original]);
+        writer.Write(GameProgress.bestScrolls[(int)GameProgress.GameMode.Original]);
+        writer.Write(GameProgress.bestRooms[(int)GameProgress.GameMode.Original]);
+        writer.Write(GameProgress.bestShots[(int)GameProgress.GameMode.Original]);
+        writer.Write(GameProgress.bestEnemies[(int)GameProgress.GameMode.Original]);
         writer.Write(ZoomMessage.timesShown);
-        // These three fields sit between the mode 0 and mode 1 records. The reader expects them
+        // These three fields sit between the Original and Neo records. The reader expects them
         // here, so they cannot be moved next to the other platform data.
         writer.Write(SimulatedPlatform.lastPlayedPlatform);
         writer.Write(SimulatedPlatform.lastOrtho);
         writer.Write(SimulatedPlatform.lastScreenHeight);
-        writer.Write(GameProgress.bestTime[1]);
-        writer.Write(GameProgress.bestDeaths[1]);
-        writer.Write(GameProgress.bestCoins[1]);
-        writer.Write(GameProgress.bestScrolls[1]);
-        writer.Write(GameProgress.bestRooms[1]);
-        writer.Write(GameProgress.bestShots[1]);
-        writer.Write(GameProgress.bestEnemies[1]);
-        writer.Write(GameProgress.bestJumps[1]);
+        writer.Write(GameProgress.bestTime[(int)GameProgress.GameMode.Neo]);
+        writer.Write(GameProgress.bestDeaths[(int)GameProgress.GameMode.Neo]);
+        writer.Write(GameProgress.bestCoins[(int)GameProgress.GameMode.Neo]);
+        writer.Write(GameProgress.bestScrolls[(int)GameProgress.GameMode.Neo]);
+        writer.Write(GameProgress.bestRooms[(int)GameProgress.GameMode.Neo]);
+        writer.Write(GameProgress.bestShots[(int)GameProgress.GameMode.Neo]);
+        writer.Write(GameProgress.bestEnemies[(int)GameProgress.GameMode.Neo]);
+        writer.Write(GameProgress.bestJumps[(int)GameProgress.GameMode.Neo]);
         writer.Write(CustomPlayerPrefs.GetInt("RandomizeSeedNeo", GameProgress.randomizeSeedNeo));
         writer.Write(CustomPlayerPrefs.GetInt("LastGameMode", 0));
-        writer.Write(GameProgress.bestOrbs[1]);
-        writer.Write(GameProgress.bestTime[2]);
-        writer.Write(GameProgress.bestDeaths[2]);
-        writer.Write(GameProgress.bestCoins[2]);
-        writer.Write(GameProgress.bestScrolls[2]);
-        writer.Write(GameProgress.bestRooms[2]);
-        writer.Write(GameProgress.bestShots[2]);
-        writer.Write(GameProgress.bestEnemies[2]);
-        writer.Write(GameProgress.bestMaxLives[2]);
-        writer.Write(GameProgress.bestRevives[2]);
-        writer.Write(GameProgress.bestTeleports[2]);
-        for (int i = 0; i < 5; ++i)
+        writer.Write(GameProgress.bestOrbs[(int)GameProgress.GameMode.Neo]);
+        writer.Write(GameProgress.bestTime[(int)GameProgress.GameMode.Morpheus]);
+        writer.Write(GameProgress.bestDeaths[(int)GameProgress.GameMode.Morpheus]);
+        writer.Write(GameProgress.bestCoins[(int)GameProgress.GameMode.Morpheus]);
+        writer.Write(GameProgress.bestScrolls[(int)GameProgress.GameMode.Morpheus]);
+        writer.Write(GameProgress.bestRooms[(int)GameProgress.GameMode.Morpheus]);
+        writer.Write(GameProgress.bestShots[(int)GameProgress.GameMode.Morpheus]);
+        writer.Write(GameProgress.bestEnemies[(int)GameProgress.GameMode.Morpheus]);
+        writer.Write(GameProgress.bestMaxLives[(int)GameProgress.GameMode.Morpheus]);
+        writer.Write(GameProgress.bestRevives[(int)GameProgress.GameMode.Morpheus]);
+        writer.Write(GameProgress.bestTeleports[(int)GameProgress.GameMode.Morpheus]);
+        for (int i = 0; i < (int)GameModifier.ModifierType.Count; ++i)
         {
             writer.Write(CustomPlayerPrefs.GetInt("GameModifierUnlocked" + i));
         }
-        // Writes the achievement count in front of the flags. It must match the loop bound below
-        // and the 40 used in ResetStaticData.
-        writer.Write(40);
-        for (int i = 0; i < 40; ++i)
+        // Writes the achievement count in front of the flags.
+        writer.Write((int)AchievementsManager.AchievementID.Count);
+        for (int i = 0; i < (int)AchievementsManager.AchievementID.Count; ++i)
         {
             writer.Write(AchievementsManager.Instance.IsAchievementUnlocked((AchievementsManager.AchievementID)i));
         }
@@ -1372,12 +1369,12 @@ public class PlatformSelection : MonoBehaviour
     /// </summary>
     protected void ResetStaticData()
     {
-        for (int i = 0; i < 5; ++i)
+        for (int i = 0; i < (int)GameModifier.ModifierType.Count; ++i)
         {
             CustomPlayerPrefs.SetInt("GameModifierUnlocked" + i, 0);
         }
 
-        for (int i = 0; i < 40; ++i)
+        for (int i = 0; i < (int)AchievementsManager.AchievementID.Count; ++i)
         {
             CustomPlayerPrefs.SetInt("Achievement" + i, 0);
         }
@@ -1445,13 +1442,13 @@ public class PlatformSelection : MonoBehaviour
             return;
         }
 
-        GameProgress.bestTime[0] = bestTime;
-        GameProgress.bestDeaths[0] = reader.ReadInt32();
-        GameProgress.bestCoins[0] = reader.ReadInt32();
-        GameProgress.bestScrolls[0] = reader.ReadInt32();
-        GameProgress.bestRooms[0] = reader.ReadInt32();
-        GameProgress.bestShots[0] = reader.ReadInt32();
-        GameProgress.bestEnemies[0] = reader.ReadInt32();
+        GameProgress.bestTime[(int)GameProgress.GameMode.Original] = bestTime;
+        GameProgress.bestDeaths[(int)GameProgress.GameMode.Original] = reader.ReadInt32();
+        GameProgress.bestCoins[(int)GameProgress.GameMode.Original] = reader.ReadInt32();
+        GameProgress.bestScrolls[(int)GameProgress.GameMode.Original] = reader.ReadInt32();
+        GameProgress.bestRooms[(int)GameProgress.GameMode.Original] = reader.ReadInt32();
+        GameProgress.bestShots[(int)GameProgress.GameMode.Original] = reader.ReadInt32();
+        GameProgress.bestEnemies[(int)GameProgress.GameMode.Original] = reader.ReadInt32();
 
         if (reader.BaseStream.Position == reader.BaseStream.Length)
         {
@@ -1475,21 +1472,21 @@ public class PlatformSelection : MonoBehaviour
             return;
         }
 
-        GameProgress.bestTime[1] = bestTime;
-        GameProgress.bestDeaths[1] = reader.ReadInt32();
-        GameProgress.bestCoins[1] = reader.ReadInt32();
-        GameProgress.bestScrolls[1] = reader.ReadInt32();
-        GameProgress.bestRooms[1] = reader.ReadInt32();
-        GameProgress.bestShots[1] = reader.ReadInt32();
-        GameProgress.bestEnemies[1] = reader.ReadInt32();
-        GameProgress.bestJumps[1] = reader.ReadInt32();
+        GameProgress.bestTime[(int)GameProgress.GameMode.Neo] = bestTime;
+        GameProgress.bestDeaths[(int)GameProgress.GameMode.Neo] = reader.ReadInt32();
+        GameProgress.bestCoins[(int)GameProgress.GameMode.Neo] = reader.ReadInt32();
+        GameProgress.bestScrolls[(int)GameProgress.GameMode.Neo] = reader.ReadInt32();
+        GameProgress.bestRooms[(int)GameProgress.GameMode.Neo] = reader.ReadInt32();
+        GameProgress.bestShots[(int)GameProgress.GameMode.Neo] = reader.ReadInt32();
+        GameProgress.bestEnemies[(int)GameProgress.GameMode.Neo] = reader.ReadInt32();
+        GameProgress.bestJumps[(int)GameProgress.GameMode.Neo] = reader.ReadInt32();
         value = reader.ReadInt32();
         CustomPlayerPrefs.SetInt("RandomizeSeedNeo", value);
         GameProgress.randomizeSeedNeo = value;
 
         CustomPlayerPrefs.SetInt("LastGameMode", reader.ReadInt32());
 
-        GameProgress.bestOrbs[1] = reader.ReadInt32();
+        GameProgress.bestOrbs[(int)GameProgress.GameMode.Neo] = reader.ReadInt32();
 
         if (reader.BaseStream.Position == reader.BaseStream.Length)
         {
@@ -1503,23 +1500,23 @@ public class PlatformSelection : MonoBehaviour
             return;
         }
 
-        GameProgress.bestTime[2] = bestTime;
-        GameProgress.bestDeaths[2] = reader.ReadInt32();
-        GameProgress.bestCoins[2] = reader.ReadInt32();
-        GameProgress.bestScrolls[2] = reader.ReadInt32();
-        GameProgress.bestRooms[2] = reader.ReadInt32();
-        GameProgress.bestShots[2] = reader.ReadInt32();
-        GameProgress.bestEnemies[2] = reader.ReadInt32();
-        GameProgress.bestMaxLives[2] = reader.ReadInt32();
-        GameProgress.bestRevives[2] = reader.ReadInt32();
-        GameProgress.bestTeleports[2] = reader.ReadInt32();
+        GameProgress.bestTime[(int)GameProgress.GameMode.Morpheus] = bestTime;
+        GameProgress.bestDeaths[(int)GameProgress.GameMode.Morpheus] = reader.ReadInt32();
+        GameProgress.bestCoins[(int)GameProgress.GameMode.Morpheus] = reader.ReadInt32();
+        GameProgress.bestScrolls[(int)GameProgress.GameMode.Morpheus] = reader.ReadInt32();
+        GameProgress.bestRooms[(int)GameProgress.GameMode.Morpheus] = reader.ReadInt32();
+        GameProgress.bestShots[(int)GameProgress.GameMode.Morpheus] = reader.ReadInt32();
+        GameProgress.bestEnemies[(int)GameProgress.GameMode.Morpheus] = reader.ReadInt32();
+        GameProgress.bestMaxLives[(int)GameProgress.GameMode.Morpheus] = reader.ReadInt32();
+        GameProgress.bestRevives[(int)GameProgress.GameMode.Morpheus] = reader.ReadInt32();
+        GameProgress.bestTeleports[(int)GameProgress.GameMode.Morpheus] = reader.ReadInt32();
 
         if (reader.BaseStream.Position == reader.BaseStream.Length)
         {
             return;
         }
 
-        for (int i = 0; i < 5; ++i)
+        for (int i = 0; i < (int)GameModifier.ModifierType.Count; ++i)
         {
             CustomPlayerPrefs.SetInt("GameModifierUnlocked" + i, reader.ReadInt32());
         }
@@ -1544,25 +1541,25 @@ public class PlatformSelection : MonoBehaviour
 
     /// <summary>
     /// Unlock rules that only ever turn modifiers on: 36000 is the "no record" sentinel from
-    /// ResetStaticData. A finished run in mode 1 unlocks modifier 3. A finished run in mode 2
-    /// unlocks modifiers 0 and 1. A finished run in any mode unlocks modifier 2.
+    /// ResetStaticData. A finished Neo run unlocks InfiniteAmmo. A finished Morpheus run unlocks
+    /// LimitedLives and Campfires. A finished run in any mode unlocks DoubleJump.
     /// </summary>
     protected void UpdateGameModifiers()
     {
-        if (GameProgress.bestTime[1] < 36000f)
+        if (GameProgress.bestTime[(int)GameProgress.GameMode.Neo] < 36000f)
         {
-            CustomPlayerPrefs.SetInt("GameModifierUnlocked" + 3, 1);
+            CustomPlayerPrefs.SetInt("GameModifierUnlocked" + (int)GameModifier.ModifierType.InfiniteAmmo, 1);
         }
-        if (GameProgress.bestTime[2] < 36000f)
+        if (GameProgress.bestTime[(int)GameProgress.GameMode.Morpheus] < 36000f)
         {
-            CustomPlayerPrefs.SetInt("GameModifierUnlocked" + 0, 1);
-            CustomPlayerPrefs.SetInt("GameModifierUnlocked" + 1, 1);
+            CustomPlayerPrefs.SetInt("GameModifierUnlocked" + (int)GameModifier.ModifierType.LimitedLives, 1);
+            CustomPlayerPrefs.SetInt("GameModifierUnlocked" + (int)GameModifier.ModifierType.Campfires, 1);
         }
-        if (GameProgress.bestTime[0] < 36000f ||
-            GameProgress.bestTime[1] < 36000f ||
-            GameProgress.bestTime[2] < 36000f)
+        if (GameProgress.bestTime[(int)GameProgress.GameMode.Original] < 36000f ||
+            GameProgress.bestTime[(int)GameProgress.GameMode.Neo] < 36000f ||
+            GameProgress.bestTime[(int)GameProgress.GameMode.Morpheus] < 36000f)
         {
-            CustomPlayerPrefs.SetInt("GameModifierUnlocked" + 2, 1);
+            CustomPlayerPrefs.SetInt("GameModifierUnlocked" + (int)GameModifier.ModifierType.DoubleJump, 1);
         }
     }
 

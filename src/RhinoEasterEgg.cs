@@ -13,7 +13,7 @@ public class RhinoEasterEgg : MonoBehaviour
         if(collision.tag.Equals("Player"))
         {
             // unlock the secret gamemode
-            CustomPlayerPrefs.SetInt("GameModifierUnlocked" + 4, 1);
+            CustomPlayerPrefs.SetInt("GameModifierUnlocked" + (int)GameModifier.ModifierType.RhinoArmor, 1);
 
             unlockMessage.SetActive(true);
 

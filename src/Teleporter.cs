@@ -74,9 +74,9 @@ public class Teleporter : MonoBehaviour
 
         player.respawnPoint = originalRespawnPoint;
 
-        // Teleport count stored at index 2; 50 or more unlocks the achievement.
-        GameProgress.Instance.currentTeleports[2]++;
-        if (GameProgress.Instance.currentTeleports[2] >= 50)
+        // Teleports count for Morpheus; 50 or more unlocks the achievement.
+        GameProgress.Instance.currentTeleports[(int)GameProgress.GameMode.Morpheus]++;
+        if (GameProgress.Instance.currentTeleports[(int)GameProgress.GameMode.Morpheus] >= 50)
             AchievementsManager.Instance.UnlockAchievement(AchievementsManager.AchievementID.ItsMagic);
 
         Destroy(effect);
